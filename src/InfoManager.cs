@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using StringConst;
+using static StringConst;
 
 public class InfoManager : MonoBehaviour
 {
@@ -846,9 +846,8 @@ public class InfoManager : MonoBehaviour
     GameObject[] m_FireworksTemplate;
     private void FireworksDeploy()
     {
-        // Random.Range with ints excludes its maximum, so only the first three templates are ever
-        // picked.
-        GameObject go = (GameObject)Instantiate(m_FireworksTemplate[UnityEngine.Random.Range(0, 3)]);
+        // Random.Range with ints excludes its maximum, so the template count picks any of them.
+        GameObject go = (GameObject)Instantiate(m_FireworksTemplate[UnityEngine.Random.Range(0, m_FireworksTemplate.Length)]);
         go.layer = LayerMask.NameToLayer("GUI");
         // The horizontal range is the right half of the ortho view for REWARD and the full width
         // for other types. The vertical range covers the upper half. Z is fixed in front of the

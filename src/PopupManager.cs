@@ -708,7 +708,7 @@ public class PopupManager : MonoBehaviour
         {
             this.m_LangId = 0;
         }
-        InfoManager.GetInstance().ButtonPressed((InfoManager.ButtonType)((int)(InfoManager.ButtonType.LanguageEnglish + this.m_LangId)));
+        InfoManager.GetInstance().ButtonPressed((InfoManager.ButtonType)((int)(InfoManager.ButtonType.OptionsLanguageEnglish + this.m_LangId)));
         InfoManager.GetInstance().SetOption(InfoManager.OptionsMenu.LANGUAGE, this.m_LangId);
         this.UpdateOptionWindov(false);
     }

@@ -49,6 +49,7 @@ public class RewardAnimation : MonoBehaviour {
         ONE_STAR,
         ZERO_STARS,
         RANDOM,
+        COUNT,
     };
 
     private List< GameObject > m_AchiementPopupList = null;

@@ -385,7 +385,8 @@ public class StringConst : MonoBehaviour
         LEVELN_FREE_NAME_11, 
         LEVELN_FREE_NAME_12,  
         LEVELN_FREE_NAME_13, 
-        LEVELN_FREE_NAME_14
+        LEVELN_FREE_NAME_14,
+        RESTORE
     };
 #endregion
 }

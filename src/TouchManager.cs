@@ -19,7 +19,8 @@ public class TouchManager : MonoBehaviour
         INGAME_ENDING,
         ACHIEVMENTS,
         SHOP,
-        POPUP
+        POPUP,
+        SPLASH_SCREEN
     };
     public Environment m_Environment { get; private set; }
 

@@ -1,0 +1,38 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the game as the player does, with its own PlayerPrefs file, and drives it with the
+/// player's commands.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+    protected readonly string m_PrefsPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid() + ".prefs");
+
+    protected void StartGame(float seconds = 2f)
+    {
+        Player.Start(m_PrefsPath);
+        Engine.Run(seconds);
+    }
+
+    protected static void Run(params string[] commands)
+    {
+        foreach (string command in commands)
+        {
+            Player.Execute(command);
+        }
+    }
+
+    protected static bool Printed(string start)
+    {
+        return Engine.Printed.Exists(line => line.StartsWith(start));
+    }
+
+    public void Dispose()
+    {
+        File.Delete(m_PrefsPath);
+    }
+}
