@@ -1,0 +1,34 @@
+// Stand-in for the third-party ad plug-in (BurstlyBinding): prints each call and answers as the
+// ad service does, by SendMessage to the game object named "#InfoManager".
+using UnityEngine;
+
+public static class BurstlyBinding
+{
+    public enum LaunchScene { MenuBanner, LevelFinished, BootUp }
+
+    // Set by a test: the next banner that shows fails instead.
+    public static bool FailNextBanner;
+
+    public static void getShowBanner(LaunchScene scene, bool prepare)
+    {
+        Debug.Log("ads: getShowBanner(" + scene + ", " + (prepare ? "true" : "false") + ")");
+        if (prepare) return;
+        Shown();
+        // An interstitial closes at once here and asks for the banner back.
+        if (scene == LaunchScene.LevelFinished) Answer("ShouldShowBanner");
+    }
+    public static void getHideBanner(LaunchScene scene) { Debug.Log("ads: getHideBanner(" + scene + ")"); }
+    public static void ResumeBanner() { Debug.Log("ads: ResumeBanner()"); Shown(); }
+    public static void getShowDMOBanner() { Debug.Log("ads: getShowDMOBanner()"); Shown(); }
+
+    static void Shown()
+    {
+        Answer(FailNextBanner ? "BannerFailed" : "BannerIsShown");
+        FailNextBanner = false;
+    }
+    static void Answer(string message)
+    {
+        GameObject info = GameObject.Find("#InfoManager");
+        if (info != null) info.SendMessage(message);
+    }
+}
