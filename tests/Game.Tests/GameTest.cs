@@ -15,6 +15,8 @@ public abstract class GameTest : IDisposable
     protected void StartGame(float seconds = 2f)
     {
         Player.Start(m_PrefsPath);
+        // A new process would read the texts afresh; here the table of an earlier test is still held.
+        TextsFile.GetInstance().Init(true);
         Engine.Run(seconds);
     }
 
