@@ -238,7 +238,7 @@ public class CameraManager : MonoBehaviour {
         {
             if (m_ManualCameraBackup == null)
             {
-                if(transform.Find("_backupCam") == null)
+                if(transform.parent.Find("_backupCam") == null)
                 {
                     GameObject backupGO = new GameObject();
                     // The backup is parented beside this object, so it is looked up through

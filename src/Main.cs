@@ -39,6 +39,17 @@ public class Main : MonoBehaviour
 
     void StartLevel()
     {
+        InfoManager.GetInstance().NewOrthoCam(ActionGUIManager.GetInstance().camera);
+        TouchManager.GetInstance().Init(false);
+        TouchManager.GetInstance().ResetIngameMovementResourcesAmount();
+        CameraManager.GetInstance();
+        SlingManager.GetInstance();
+        BallManager.GetInstance();
+        AlienManager.GetInstance();
+        GUI_BallCounter.GetInstance();
+        GUI_AlienManager.GetInstance();
+        ScoreManager.GetInstance();
+        new GameObject("#EpisodeTitle").AddComponent<EpisodeTitle>();
     }
 
     public static void GoToWeb(WEB page)
