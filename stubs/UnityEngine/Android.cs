@@ -14,7 +14,6 @@ namespace UnityEngine
         public void CallStatic(string methodName, params object[] args) { Invoke<object>(methodName, args); }
         public T CallStatic<T>(string methodName, params object[] args) { return Invoke<T>(methodName, args); }
         public T GetStatic<T>(string fieldName) { return Result<T>(fieldName); }
-        public T Get<T>(string fieldName) { return Result<T>(fieldName); }
         public void Dispose() { }
         public override string ToString() { return m_Name; }
 

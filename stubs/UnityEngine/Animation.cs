@@ -1,23 +1,21 @@
 // Stand-in for the engine: animation clips that run for their length in game time, and audio sources.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 
     public class AnimationState
     {
         internal float m_Played;
         public string name;
-        public float length, speed = 1, time, weight = 1;
+        public float length, speed = 1, time;
         public bool enabled;
         public WrapMode wrapMode;
-        public float normalizedTime { get { return length > 0 ? time / length : 0; } set { time = value * length; } }
     }
 
-    public class Animation : Behaviour, IEnumerable
+    public class Animation : Behaviour
     {
         List<AnimationState> m_States = new List<AnimationState>();
         public bool playAutomatically = true;
@@ -30,8 +28,6 @@ namespace UnityEngine
         }
 
         public AnimationState this[string name] { get { return m_States.Find(s => s.name == name); } }
-        public IEnumerator GetEnumerator() { return m_States.GetEnumerator(); }
-        public int GetClipCount() { return m_States.Count; }
 
         public bool isPlaying { get { return m_States.Exists(s => s.enabled); } }
         public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
@@ -49,7 +45,6 @@ namespace UnityEngine
         public void Stop() { foreach (AnimationState s in m_States) Stop(s); }
         public void Stop(string name) { AnimationState s = this[name]; if (s != null) Stop(s); }
         static void Stop(AnimationState s) { s.enabled = false; s.time = 0; s.m_Played = 0; }
-        public void Rewind() { foreach (AnimationState s in m_States) { s.time = 0; s.m_Played = 0; } }
 
         internal void Advance(float dt)
         {
@@ -71,18 +66,12 @@ namespace UnityEngine
         internal AudioClip(string name) { m_Name = name; }
     }
 
-    public class AudioListener : Behaviour
-    {
-        public static float volume = 1;
-        public static bool pause;
-    }
-
     public class AudioSource : Behaviour
     {
         float m_Left;
         public AudioClip clip;
         public float pitch = 1, volume = 1;
-        public bool loop, mute, playOnAwake = true;
+        public bool loop;
         public bool isPlaying { get; private set; }
 
         public void Play()

@@ -13,13 +13,9 @@ namespace UnityEngine
         public bool orthographic;
         public int cullingMask = -1;
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0.02f);
 
         public float fov { get { return fieldOfView; } set { fieldOfView = value; } }
         public float aspect { get { return m_Aspect > 0 ? m_Aspect : Screen.width / (float)Screen.height; } set { m_Aspect = value; } }
-        public void ResetAspect() { m_Aspect = -1; }
-        public int pixelWidth { get { return Screen.width; } }
-        public int pixelHeight { get { return Screen.height; } }
 
         public static Camera main
         {
@@ -40,7 +36,7 @@ namespace UnityEngine
         {
             fieldOfView = other.fieldOfView; orthographicSize = other.orthographicSize; orthographic = other.orthographic;
             nearClipPlane = other.nearClipPlane; farClipPlane = other.farClipPlane; depth = other.depth;
-            cullingMask = other.cullingMask; clearFlags = other.clearFlags; backgroundColor = other.backgroundColor;
+            cullingMask = other.cullingMask; clearFlags = other.clearFlags;
             m_Aspect = other.m_Aspect;
             transform.position = other.transform.position;
             transform.rotation = other.transform.rotation;
@@ -93,7 +89,6 @@ namespace UnityEngine
         public Material[] materials { get { return m_Materials; } set { m_Materials = value; } }
         public Material material { get { return m_Materials.Length > 0 ? m_Materials[0] : null; } set { m_Materials[0] = value; } }
         public Material sharedMaterial { get { return material; } set { material = value; } }
-        public Material[] sharedMaterials { get { return materials; } set { materials = value; } }
 
         public Bounds bounds
         {
@@ -123,7 +118,6 @@ namespace UnityEngine
     public class Texture : Object { }
     public class Texture2D : Texture
     {
-        public Texture2D() { }
         internal Texture2D(string name) { m_Name = name; }
     }
 }

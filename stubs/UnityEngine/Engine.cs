@@ -119,11 +119,11 @@ namespace UnityEngine
                 if (touches.ContainsKey(e.finger)) continue;
                 s_TouchQueue.RemoveAt(i--);
                 Vector2 last = s_Fingers.TryGetValue(e.finger, out Touch old) && e.phase != TouchPhase.Began ? old.position : e.position;
-                touches[e.finger] = new Touch { fingerId = e.finger, phase = e.phase, position = e.position, deltaPosition = e.position - last, deltaTime = dt, tapCount = 1 };
+                touches[e.finger] = new Touch { fingerId = e.finger, phase = e.phase, position = e.position, deltaPosition = e.position - last, deltaTime = dt };
             }
             foreach (var f in s_Fingers)
                 if (!touches.ContainsKey(f.Key))
-                    touches[f.Key] = new Touch { fingerId = f.Key, phase = TouchPhase.Stationary, position = f.Value.position, deltaTime = dt, tapCount = 1 };
+                    touches[f.Key] = new Touch { fingerId = f.Key, phase = TouchPhase.Stationary, position = f.Value.position, deltaTime = dt };
             foreach (Touch t in touches.Values)
                 if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled) s_Fingers.Remove(t.fingerId);
                 else s_Fingers[t.fingerId] = t;
@@ -185,11 +185,11 @@ namespace UnityEngine
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, Home = 278, Menu = 319 }
+    public enum KeyCode { None = 0, Return = 13, Escape = 27, Space = 32, Home = 278, Menu = 319 }
 
     public struct Touch
     {
-        public int fingerId, tapCount;
+        public int fingerId;
         public Vector2 position, deltaPosition;
         public float deltaTime;
         public TouchPhase phase;
@@ -203,7 +203,6 @@ namespace UnityEngine
         public static Touch GetTouch(int index) { return s_Touches[index]; }
         public static Touch[] touches { get { return (Touch[])s_Touches.Clone(); } }
         public static bool GetKeyDown(KeyCode key) { return s_Keys.Contains(key); }
-        public static bool multiTouchEnabled { get; set; } = true;
     }
 
     public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = LandscapeLeft }
@@ -213,7 +212,6 @@ namespace UnityEngine
         public static int width { get; internal set; } = 960;
         public static int height { get; internal set; } = 640;
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-        public static int sleepTimeout { get; set; }
     }
 
     public enum SystemLanguage
@@ -237,8 +235,6 @@ namespace UnityEngine
         public static int targetFrameRate { get; set; } = -1;
         public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isLoadingLevel { get { return Engine.s_PendingLoad != null; } }
 
         // The load happens at the end of the frame.
         public static AsyncOperation LoadLevelAsync(string levelName)
@@ -259,7 +255,6 @@ namespace UnityEngine
         public static Color color;
         public static void DrawRay(Vector3 from, Vector3 direction) { }
         public static void DrawRay(Ray r) { }
-        public static void DrawLine(Vector3 from, Vector3 to) { }
     }
 
     public static class Debug

@@ -142,7 +142,6 @@ namespace UnityEngine
             }
             return found.ToArray();
         }
-        public static Object FindObjectOfType(Type type) { Object[] all = FindObjectsOfType(type); return all.Length > 0 ? all[0] : null; }
     }
 
     public class Component : Object
@@ -177,7 +176,6 @@ namespace UnityEngine
         internal bool m_Awoken, m_Started;
         internal int m_UpdatedFrame = -1;
         internal override void OnCloned() { m_Awoken = false; m_Started = false; }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public sealed class GameObject : Object
@@ -274,9 +272,5 @@ namespace UnityEngine
             return null;
         }
         public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return Engine.s_Objects.FindAll(g => g.m_Active && g.tag == tag).ToArray();
-        }
     }
 }

@@ -21,7 +21,6 @@ namespace UnityEngine
         static readonly Regex s_Attribute = new Regex(@"(?<=\s)(?:(pos|rot|scale|layer|tag|renderer|materials|collider|camera|animation|script)=|inactive(?=\s|$))");
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
-        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
         public static Object Load(string path, Type type)
         {
             string key = path + "|" + type.Name;

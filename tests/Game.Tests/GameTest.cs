@@ -33,8 +33,10 @@ public abstract class GameTest : IDisposable
         return Engine.Printed.Exists(line => line.StartsWith(start));
     }
 
+    // The engine, like the real one, logs a script's exception and goes on: a test fails on it.
     public void Dispose()
     {
         File.Delete(m_PrefsPath);
+        Xunit.Assert.DoesNotContain(Engine.Printed, line => line.StartsWith("exception:"));
     }
 }
