@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The level's balls: the unshot ones wait beside the sling, a shot one flies from Buzz along its
-/// shooting target; once the last has flown the level ends.
+/// The level's balls: the unshot ones wait beside the sling, a shot one flies from the shooter
+/// (BuzzManager) along its shooting target; once the last has flown the level ends.
 /// </summary>
 public class BallManager : MonoBehaviour
 {

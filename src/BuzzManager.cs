@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Buzz on the sling (a child of the sling's placeholder); shots leave along its shooting target.
+/// The shooter on the sling (a child of the sling's placeholder); shots leave along its shooting target.
 /// </summary>
 public class BuzzManager : MonoBehaviour
 {
@@ -12,7 +12,7 @@ public class BuzzManager : MonoBehaviour
     {
         if (m_Singleton == null)
         {
-            m_Singleton = SlingManager.GetInstance().transform.Find("Buzz").GetComponent<BuzzManager>();
+            m_Singleton = SlingManager.GetInstance().transform.Find("shooter").GetComponent<BuzzManager>();
         }
         return m_Singleton;
     }

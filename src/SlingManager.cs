@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The level's sling at the origin, with Buzz on it; drags turn it (IngameTouch).
+/// The level's sling at the origin, with BuzzManager's object on it; drags turn it (IngameTouch).
 /// </summary>
 public class SlingManager : MonoBehaviour
 {
