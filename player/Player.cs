@@ -151,10 +151,16 @@ public static class Player
             }
             if (go.GetComponent<Boundary>() != null)
             {
+                // A word's glyphs are its children; rows are told apart by their height.
                 string text = string.Empty;
                 for (int i = 0; i < go.transform.childCount; i++)
                 {
-                    text += go.transform.GetChild(i).name;
+                    Transform glyph = go.transform.GetChild(i);
+                    if (i > 0 && glyph.localPosition.y != go.transform.GetChild(i - 1).localPosition.y)
+                    {
+                        text += "|";
+                    }
+                    text += glyph.gameObject.active ? glyph.name : string.Empty;
                 }
                 lines.Add("word \"" + text + "\"" + at);
             }

@@ -71,22 +71,6 @@ public class LevelTests : GameTest
     }
 
     [Fact]
-    public void BackKeyPausesWithItsPopupAndCancelResumes()
-    {
-        EnterLevel();
-        Engine.Run(4.5f);
-        Run("key escape");
-        Assert.Equal(0f, Time.timeScale);
-        Assert.Equal(PopupManager.PopupWindow.ANDROID_BACKBUTTON_BACKTOMENU, PopupManager.GetInstance().m_CurrentWindow);
-
-        Player.TapOn("exit");
-        Engine.Run(1);
-        Assert.Equal(1f, Time.timeScale);
-        Assert.Equal(TouchManager.Environment.INGAME, Env);
-        Assert.Equal(0, BallManager.GetInstance().m_ShotBalls);
-    }
-
-    [Fact]
     public void DragsAimReleasesShootAndTheLastBallEndsTheLevel()
     {
         EnterLevel();

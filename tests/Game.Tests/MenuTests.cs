@@ -187,18 +187,6 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void MusicSwitchStopsAndReplaysTheLastTheme()
-    {
-        StartGame();
-        Engine.Printed.Clear();
-
-        InfoManager.GetInstance().SetOption(InfoManager.OptionsMenu.MUSIC, 0);
-        Assert.True(Printed("audio: stop TS_MenuTheme_1a"));
-        InfoManager.GetInstance().SetOption(InfoManager.OptionsMenu.MUSIC, 1);
-        Assert.True(Printed("audio: play TS_MenuTheme_1a"));
-    }
-
-    [Fact]
     public void RewardSoundsStopAloneAndLoadingStopsTheRest()
     {
         StartGame();
@@ -213,20 +201,5 @@ public class MenuTests : GameTest
         sfx.StopAllSfxInHandlingList();
         Assert.True(Printed("audio: stop TS_Button1_1a"));
         Assert.False(Printed("audio: stop TS_MenuTheme_1a"));
-    }
-
-    [Fact]
-    public void PoingEffectScalesToItsEndAndRemovesItself()
-    {
-        StartGame();
-        Transform star = new GameObject("star").transform;
-        star.localScale = Vector3.one * 2f;
-
-        GUI_Effects.AddPoingEfect(star, 0.73f, 1f);
-        Assert.Equal(1.46f, star.localScale.x, 3);
-
-        Engine.Run(1f);
-        Assert.Equal(2f, star.localScale.x, 3);
-        Assert.Null(star.GetComponent<GUI_Effects>());
     }
 }

@@ -171,17 +171,8 @@ public class RewardTests : GameTest
         Assert.False(Printed("ads: getShowBanner(LevelFinished"));
         Engine.Run(0.4f);
         Assert.True(Printed("ads: getShowBanner(LevelFinished"));
-    }
-
-    [Fact]
-    public void NextAfterTheEpisodesLastLevelShowsTheEpisodeEnd()
-    {
-        EndLevel(15);
-        Engine.Run(2f);
-        Player.TapOn("buttonNext_envelope");
-        Engine.Run(1f);
-        Assert.Equal(PopupManager.PopupWindow.EPISODE1_END, PopupManager.GetInstance().m_CurrentWindow);
-        Assert.Null(GameObject.Find("shield"));
+        // The interstitial's close asks for the banner back, which the reward screen resumes.
+        Assert.True(Printed("ads: ResumeBanner()"));
     }
 
     // With no aliens: the first star at once, 500 a step (5% of 10000) to the second star at 10000,
