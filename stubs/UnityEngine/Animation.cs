@@ -30,7 +30,6 @@ namespace UnityEngine
         public AnimationState this[string name] { get { return m_States.Find(s => s.name == name); } }
 
         public bool isPlaying { get { return m_States.Exists(s => s.enabled); } }
-        public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
 
         public bool Play() { return m_States.Count > 0 && Play(m_States[0].name); }
         // Stops the other clips; a clip that is already playing goes on from where it is.

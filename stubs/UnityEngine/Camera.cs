@@ -27,10 +27,6 @@ namespace UnityEngine
                 return null;
             }
         }
-        public static Camera[] allCameras
-        {
-            get { return Array.FindAll(Array.ConvertAll(FindObjectsOfType(typeof(Camera)), o => (Camera)o), c => c.enabled); }
-        }
 
         public void CopyFrom(Camera other)
         {
@@ -88,7 +84,6 @@ namespace UnityEngine
 
         public Material[] materials { get { return m_Materials; } set { m_Materials = value; } }
         public Material material { get { return m_Materials.Length > 0 ? m_Materials[0] : null; } set { m_Materials[0] = value; } }
-        public Material sharedMaterial { get { return material; } set { material = value; } }
 
         public Bounds bounds
         {

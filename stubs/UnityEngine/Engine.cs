@@ -261,6 +261,5 @@ namespace UnityEngine
     {
         public static void Log(object message) { Engine.Print(message == null ? "Null" : message.ToString()); }
         public static void LogWarning(object message) { Log(message); }
-        public static void LogError(object message) { Log(message); }
     }
 }

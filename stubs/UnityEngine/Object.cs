@@ -271,6 +271,5 @@ namespace UnityEngine
             foreach (GameObject g in Engine.s_Objects) if (g.m_Active && g.tag == tag) return g;
             return null;
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
     }
 }

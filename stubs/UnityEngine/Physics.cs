@@ -123,10 +123,5 @@ namespace UnityEngine
         }
 
         public static int NameToLayer(string layerName) { return Layers().TryGetValue(layerName, out int i) ? i : -1; }
-        public static string LayerToName(int layer)
-        {
-            foreach (var kv in Layers()) if (kv.Value == layer) return kv.Key;
-            return "";
-        }
     }
 }

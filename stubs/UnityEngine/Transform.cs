@@ -15,7 +15,6 @@ namespace UnityEngine
         public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
         public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value.Valid; } }
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
-        public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
 
         public Vector3 position
         {
@@ -63,7 +62,6 @@ namespace UnityEngine
             }
         }
         static float Div(float a, float b) { return b == 0 ? a : a / b; }
-        public void SetParent(Transform p) { parent = p; }
         public Transform root { get { return m_Parent == null ? this : m_Parent.root; } }
 
         public int childCount { get { return m_Children.Count; } }
