@@ -16,7 +16,6 @@ public class GUI_AlienManager : MonoBehaviour
             GameObject word = TextManager.GetInstance().GetNumber(AlienManager.GetInstance().GetSumOfAliens(), TextManager.TextSkin.F_White, 1);
             word.transform.parent = m_Singleton.transform;
             word.transform.localScale = Vector3.one * 0.5f;
-            InfoManager.GetInstance().SetLayer(word.transform, LayerMask.NameToLayer("GUI"));
             m_Singleton.UpdateGuiPos();
         }
         return m_Singleton;

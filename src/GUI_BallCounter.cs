@@ -27,7 +27,6 @@ public class GUI_BallCounter : MonoBehaviour
         m_ShownBalls = balls;
         Destroy(m_Word);
         m_Word = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.BALL) + " " + balls, TextManager.TextSkin.F_White, TextManager.Align.ALeft, transform, 0.5f);
-        InfoManager.GetInstance().SetLayer(m_Word.transform, LayerMask.NameToLayer("GUI"));
         UpdateGuiPos();
     }
 

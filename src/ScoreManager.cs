@@ -39,7 +39,6 @@ public class ScoreManager : MonoBehaviour
     void Start()
     {
         m_ScoreText = TextManager.GetInstance().GetWord(m_Score.ToString(), TextManager.TextSkin.F_Yellow, TextManager.Align.ACenter);
-        InfoManager.GetInstance().SetLayer(m_ScoreText.transform, LayerMask.NameToLayer("GUI"));
         m_ScoreText.transform.localScale = Vector3.one * 0.5f;
         UpdateGuiPos();
     }
