@@ -22,7 +22,7 @@ public class GUI_BallCounter : MonoBehaviour
     // The word is rebuilt when the count changes.
     void Update()
     {
-        int balls = InfoManager.GetInstance().GetBallCount(Application.loadedLevelName, 1) - BallManager.GetInstance().m_ShotBalls;
+        int balls = ScoreManager.GetInstance().GetNotUsedBalls();
         if (balls == m_ShownBalls) return;
         m_ShownBalls = balls;
         Destroy(m_Word);

@@ -11,11 +11,7 @@ public class GUI_Effects : MonoBehaviour
 
     public static void ActiveTransform(Transform what, bool state)
     {
-        for (int i = 0; i < what.childCount; i++)
-        {
-            ActiveTransform(what.GetChild(i), state);
-        }
-        what.gameObject.active = state;
+        InfoManager.GetInstance().SetVisibility(what, state);
     }
 
     // Scales the object from 'from' to 'to' times its present scale; the effect removes itself.
