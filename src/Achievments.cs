@@ -187,8 +187,9 @@ public class Achievments : MonoBehaviour
         float halfHeight = InfoManager.GetInstance().GetOrthoCam().orthographicSize;
         float halfWidth = halfHeight * InfoManager.GetInstance().GetScreenAspectRatio();
 
-        // The close button sits in the top left corner, in front of the menu.
-        m_Screen.transform.Find("close_ach").localPosition = new Vector3(-halfWidth + 0.9f, halfHeight - 0.9f, -0.1f);
+        // The close button sits in the top left corner, in front of the menu and of the level grid's
+        // back button, which stands 3 units before the camera (the screen is 0.5 behind it).
+        m_Screen.transform.Find("close_ach").localPosition = new Vector3(-halfWidth + 0.9f, halfHeight - 0.9f, -3.6f);
         m_Screen.transform.Find("title").localPosition = new Vector3(0f, halfHeight - 0.9f, 0f);
 
         Transform list = m_Screen.transform.Find("list");

@@ -46,6 +46,16 @@ public class AchievementTests : GameTest
         Assert.Equal(TouchManager.Environment.LEVEL_SELECTION, TouchManager.GetInstance().m_Environment);
         Assert.Null(Player.Where("close_ach"));
         Assert.NotNull(Player.Where("achievemts"));
+
+        // From the level grid, the close button is hit, not the grid's back button in the same corner.
+        Run("tap 480 320", "wait 2");
+        Player.TapOn("achievemts");
+        Run("wait 1");
+        Player.TapOn("close_ach");
+        Assert.Equal(TouchManager.Environment.LEVEL_SELECTION, TouchManager.GetInstance().m_Environment);
+        Assert.Null(Player.Where("close_ach"));
+        Assert.Equal(LevelSelectionManager.MenuState.MS_LEVEL_SELECT, LevelSelectionManager.GetInstance().m_MenuState);
+        Assert.NotNull(Player.Where("_gui_episodes_back"));
     }
 
     [Fact]
