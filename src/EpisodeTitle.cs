@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The level's caption at its start. Once loaded it holds the touch environment at CUTSCENE, where
-/// a touch skips it, and hands over to INGAME when it ends.
+/// a touch skips it, and hands over to INGAME when it ends (or to a scene's Tutorial, which then does).
 /// </summary>
 public class EpisodeTitle : MonoBehaviour
 {
@@ -40,7 +40,9 @@ public class EpisodeTitle : MonoBehaviour
         if (TouchManager.GetInstance().m_Environment == TouchManager.Environment.CUTSCENE
             || TouchManager.GetInstance().m_Environment == TouchManager.Environment.READY_FOR_CUTSCENE)
         {
-            TouchManager.GetInstance().SetEnvironment(TouchManager.Environment.INGAME);
+            // A tutorial in the scene keeps the cut-scene: its pages take the taps until its last.
+            TouchManager.GetInstance().SetEnvironment(InfoManager.GetInstance().GetRootTransform("Tutorial", null) == null
+                ? TouchManager.Environment.INGAME : TouchManager.Environment.CUTSCENE);
         }
         Destroy(gameObject);
     }

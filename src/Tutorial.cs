@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// A level's tutorial (scene root "Tutorial"): its children are pages shown one at a time; touching
-/// the shown page's button turns to the next, and the root goes after the last.
+/// the shown page's button turns to the next, and the root goes after the last, handing the level to INGAME.
 /// </summary>
 public class Tutorial : MonoBehaviour
 {
@@ -29,6 +29,10 @@ public class Tutorial : MonoBehaviour
         else
         {
             Destroy(gameObject);
+            // As a cut-scene's dismiss button: the level goes on with the in-game GUI.
+            ActionGUIManager.GetInstance().camera.cullingMask = 1 << LayerMask.NameToLayer("GUI_CutScene") | 1 << LayerMask.NameToLayer("GUI");
+            TouchManager.GetInstance().SetEnvironment(TouchManager.Environment.INGAME);
+            ActionGUIManager.GetInstance().ActivateGui(true, 0f);
         }
     }
 }

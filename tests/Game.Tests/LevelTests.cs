@@ -225,35 +225,55 @@ public class LevelTests : GameTest
         Assert.True(cam.forward == SlingManager.GetInstance().GetSlingRotation() * Vector3.forward);
     }
 
-    [Fact]
-    public void TutorialPagesTurnOnTheirButtonsAndTheRootGoesAfterTheLast()
+    // The level scene's content: Main, and a root "Tutorial" of two pages, each with its button at
+    // the centre of the in-game GUI camera's view.
+    private static void LevelSceneWithTutorial(string scene)
     {
-        EnterLevel();
-        Engine.Run(4.5f);
-        Transform gui = ActionGUIManager.GetInstance().transform;
+        Main.LoadScene(scene);
+        if (scene == LoadingScreenManager.SceneMainMenu) return;
         GameObject root = new GameObject("Tutorial");
-        Transform[] pages = new Transform[2];
         for (int i = 0; i < 2; i++)
         {
-            pages[i] = new GameObject("page" + i).transform;
-            pages[i].parent = root.transform;
+            Transform page = new GameObject("page" + i).transform;
+            page.parent = root.transform;
             GameObject button = new GameObject("next" + i);
             button.layer = LayerMask.NameToLayer("GUI");
             button.AddComponent<BoxCollider>();
-            button.transform.parent = pages[i];
-            button.transform.position = gui.position + new Vector3(0, 0, 5);
+            button.transform.parent = page;
+            button.transform.position = new Vector3(0, 0, -5);
         }
         root.AddComponent<Tutorial>();
-        TouchManager.GetInstance().SetEnvironment(TouchManager.Environment.CUTSCENE);
+    }
+
+    [Fact]
+    public void TutorialTakesTheTapsAfterTheTitleAndHandsTheLevelOnAfterItsLastPage()
+    {
+        Engine.Start(LoadingScreenManager.SceneMainMenu, LevelSceneWithTutorial, 960, 640, m_PrefsPath);
         Engine.Frame();
+        TextsFile.GetInstance().Init(true);
+        Run("wait 2", "tap 480 320", "wait 2", "tap 160 480");
+        for (int i = 0; i < 600 && Env != TouchManager.Environment.CUTSCENE; i++)
+        {
+            Engine.Frame();
+        }
+        Assert.Equal("level_1_throwtutorial", Application.loadedLevelName);
         Assert.Null(Player.Where("next1"));
 
-        root.GetComponent<Tutorial>().TouchBegin("next1");
-        Assert.True(pages[0].gameObject.active);
+        // A tap beside the button skips the title but neither turns the page nor shoots.
+        Run("tap 480 200", "wait 4.5");
+        Assert.False(OnScreen("word \"THROW TUTORIAL\""));
+        Assert.Equal(TouchManager.Environment.CUTSCENE, Env);
+        Assert.NotNull(Player.Where("next0"));
+        Assert.Equal(0, BallManager.GetInstance().m_ShotBalls);
+
         Player.TapOn("next0");
-        Assert.False(pages[0].gameObject.active);
-        Assert.True(pages[1].gameObject.active);
+        Assert.Null(Player.Where("next0"));
         Player.TapOn("next1");
+        Engine.Frame();
         Assert.Null(InfoManager.GetInstance().GetRootTransform("Tutorial", null));
+        Assert.Equal(TouchManager.Environment.INGAME, Env);
+        Assert.NotNull(Player.Where("gui_retry"));
+        Run("drag 480 200 500 220");
+        Assert.Equal(1, BallManager.GetInstance().m_ShotBalls);
     }
 }
