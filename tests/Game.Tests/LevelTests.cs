@@ -10,11 +10,17 @@ public class LevelTests : GameTest
         return Player.Screen().Exists(line => line.StartsWith(start));
     }
 
-    // From the menu, the loading screen loads level 1; returns once the title holds the game.
+    // From the menu, the loading screen loads level 1.
     private void EnterLevel()
     {
         StartGame();
         LoadingScreenManager.GetInstance().LoadLevel(1);
+        WaitForTitle();
+    }
+
+    // Returns once the loaded level's title holds the game.
+    private static void WaitForTitle()
+    {
         for (int i = 0; i < 600 && Env != TouchManager.Environment.CUTSCENE; i++)
         {
             Engine.Frame();
@@ -252,10 +258,7 @@ public class LevelTests : GameTest
         Engine.Frame();
         TextsFile.GetInstance().Init(true);
         Run("wait 2", "tap 480 320", "wait 2", "tap 160 480");
-        for (int i = 0; i < 600 && Env != TouchManager.Environment.CUTSCENE; i++)
-        {
-            Engine.Frame();
-        }
+        WaitForTitle();
         Assert.Equal("level_1_throwtutorial", Application.loadedLevelName);
         Assert.Null(Player.Where("next1"));
 
