@@ -42,7 +42,7 @@ public static class AnalyticsInterface {
             return;
         }
 
-        AndroidJavaClass unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        using AndroidJavaClass unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 
         
         m_ELVOFENAnalyticsAndroid = new AndroidJavaClass("com.cytera.ToyStorySmashIt.ApplicationActivity");
@@ -84,7 +84,7 @@ public static class AnalyticsInterface {
     {
         // Has no null guard, unlike the other logging calls, so it throws if InitWithAppKey has
         // not run.
-        m_ELVOFENAnalyticsAndroid.Call("logAnalyticsEvent", eventType);
+        m_ELVOFENAnalyticsAndroid.CallStatic("logAnalyticsEvent", eventType);
     }
 
     public static void AndroidResumeBanner()

@@ -135,8 +135,8 @@ public class TCB : MonoBehaviour {
         // tangents. With tension 1, all tangents are zero.
         float a = (1 - m_Tension) * (1 + m_Continuity) * (1 + m_Bias) / 2;
         float b = (1 - m_Tension) * (1 - m_Continuity) * (1 - m_Bias) / 2;
-        float c = (1 - m_Tension) * (1 + m_Continuity) * (1 - m_Bias) / 2;
-        float d = (1 - m_Tension) * (1 - m_Continuity) * (1 + m_Bias) / 2;
+        float c = (1 - m_Tension) * (1 - m_Continuity) * (1 + m_Bias) / 2;
+        float d = (1 - m_Tension) * (1 + m_Continuity) * (1 - m_Bias) / 2;
 
         m_AList.Add(new Vector3(a * (m_PointList[indexFrom].x - m_PointList[indexFrom - 1].x) + b * (m_PointList[indexFrom + 1].x - m_PointList[indexFrom].x),
             a * (m_PointList[indexFrom].y - m_PointList[indexFrom - 1].y) + b * (m_PointList[indexFrom + 1].y - m_PointList[indexFrom].y),
