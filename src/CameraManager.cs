@@ -24,6 +24,7 @@ public class CameraManager : MonoBehaviour {
     private Camera m_NextManualCamera;
     private Camera m_ManualCamera;
     private Camera m_ManualCameraBackup;
+    private GameObject m_ManualCameraBackupObject;
     private Vector3 m_ActualManualCameraPos;
     private Quaternion m_ActualManualCameraRot;
     private Transform m_AnimationMappedPosition;
@@ -238,11 +239,12 @@ public class CameraManager : MonoBehaviour {
         {
             if (m_ManualCameraBackup == null)
             {
-                if(transform.parent.Find("_backupCam") == null)
+                if(m_ManualCameraBackupObject == null)
                 {
                     GameObject backupGO = new GameObject();
-                    // The backup is parented beside this object, so it is looked up through
-                    // transform.parent, not transform.
+                    // The backup is parented beside this object and kept by reference, which finds
+                    // it again after a release also when this object is a scene root.
+                    m_ManualCameraBackupObject = backupGO;
                     backupGO.transform.parent = transform.parent;
                     backupGO.name = "_backupCam";
                     backupGO.AddComponent<Camera>();
@@ -254,7 +256,7 @@ public class CameraManager : MonoBehaviour {
                     ActionGUIManager.GetInstance().camera.enabled = true;
                 }
 
-                m_ManualCameraBackup = transform.parent.Find("_backupCam").camera;
+                m_ManualCameraBackup = m_ManualCameraBackupObject.camera;
                 m_ManualCameraBackup.CopyFrom(Camera.main);
             }
             m_ManualCamera = m_ManualCameraBackup;

@@ -333,15 +333,15 @@ public class TouchManager : MonoBehaviour
             return;
         }
 
-        // Once per INGAME session a banner is requested and GO_TO_NEXT_LEVEL is stored.
-        // FinishPausedAction can then repeat this method; the flag stops the banner from being
-        // requested twice. The load below still runs either way.
+        // Once per INGAME session a banner is requested and GO_TO_NEXT_LEVEL is stored; the load
+        // waits for FinishPausedAction to repeat this method, where the flag skips the banner.
         if (!m_PostGameIntestitalShown)
         {
             m_PausedAction = PausedAction.GO_TO_NEXT_LEVEL;
             m_PostGameIntestitalShown = true;
             Debug.Log("Bannering level " + InfoManager.GetInstance().GetLevelIndex(Application.loadedLevelName));
             BurstlyBinding.getShowBanner(BurstlyBinding.LaunchScene.LevelFinished, false);
+            return;
         }
 
         string levelName = InfoManager.GetInstance().GetLevelName(current);

@@ -1,5 +1,5 @@
 // Stand-in for the third-party ad plug-in (BurstlyBinding): prints each call and answers as the
-// ad service does, by SendMessage to the game object named "#InfoManager".
+// ad service does, by SendMessage to the game objects named "#InfoManager" and "#TouchManager".
 using UnityEngine;
 
 public static class BurstlyBinding
@@ -14,8 +14,11 @@ public static class BurstlyBinding
         Debug.Log("ads: getShowBanner(" + scene + ", " + (prepare ? "true" : "false") + ")");
         if (prepare) return;
         Shown();
-        // An interstitial closes at once here and asks for the banner back.
-        if (scene == LaunchScene.LevelFinished) Answer("ShouldShowBanner");
+        // An interstitial closes at once here, asks for the banner back and lets the game go on
+        // with the action it paused for the ad.
+        if (scene != LaunchScene.LevelFinished) return;
+        Answer("ShouldShowBanner");
+        Answer("FinishPausedAction", "#TouchManager");
     }
     public static void getHideBanner(LaunchScene scene) { Debug.Log("ads: getHideBanner(" + scene + ")"); }
     public static void ResumeBanner() { Debug.Log("ads: ResumeBanner()"); Shown(); }
@@ -26,9 +29,9 @@ public static class BurstlyBinding
         Answer(FailNextBanner ? "BannerFailed" : "BannerIsShown");
         FailNextBanner = false;
     }
-    static void Answer(string message)
+    static void Answer(string message, string receiver = "#InfoManager")
     {
-        GameObject info = GameObject.Find("#InfoManager");
+        GameObject info = GameObject.Find(receiver);
         if (info != null) info.SendMessage(message);
     }
 }

@@ -201,6 +201,17 @@ public class LevelTests : GameTest
         Engine.Frame();
         Assert.Equal(TouchManager.Environment.INGAME, Env);
 
+        // The level's camera is a scene root: a manual camera after a release finds its backup again.
+        Camera shot = new GameObject("shot").AddComponent<Camera>();
+        shot.enabled = false;
+        for (int session = 0; session < 2; session++)
+        {
+            manager.SetManualCamera(shot, 0f);
+            manager.SetManualCamera(null, 0f);
+            Engine.Frame();
+            Assert.Equal(TouchManager.Environment.INGAME, Env);
+        }
+
         Assert.True(manager.GetLookAtPoint() == Vector3.zero);
         Transform cam = Camera.main.transform;
         BoxCollider wall = new GameObject("wall").AddComponent<BoxCollider>();
