@@ -422,9 +422,7 @@ public class CameraManager : MonoBehaviour {
 
 		if (m_TargettingLookActualOffset != m_TargettingLookRealOffset)
 		{
-			m_TargettingLookRealOffset = m_TargettingLookActualOffset;
-			// This is computed after the assignment above, so the difference is zero and the
-			// offset always jumps straight to its target.
+			// Eases 4 units a second toward the target, snapping to it once a step would pass it.
 			Vector3 diffBetweenVectors = (m_TargettingLookActualOffset - m_TargettingLookRealOffset).normalized * Time.deltaTime * 4.0f;
 			if(Vector3.Dot(m_TargettingLookRealOffset - m_TargettingLookActualOffset, (m_TargettingLookRealOffset + diffBetweenVectors) - m_TargettingLookActualOffset) < 0.0f)
 			{

@@ -1052,7 +1052,7 @@ public class InfoManager : MonoBehaviour
             {
                 UnlockEpisodeWithPopup(3, delay);
             }
-            return 2;
+            return 3;
         }
         return -1;
     }

@@ -54,7 +54,7 @@ public class LevelSelectionManager : MonoBehaviour
 
     void Start()
     {
-        if (!HasInstance())
+        if (HasInstance() != this)
         {
             Destroy(gameObject);
         }
@@ -824,7 +824,7 @@ public class LevelSelectionManager : MonoBehaviour
 
             m_RealEpisodesPosition = m_RealEpisodesPosition + magnetForce;
             // if we pass the target to movement - stop there
-            if (Vector3.Dot(m_RealEpisodesPosition - m_ActualEpisodesPosition, m_RealEpisodesPosition + magnetForce - m_ActualEpisodesPosition) < 0)
+            if (Vector3.Dot(m_RealEpisodesPosition - magnetForce - m_ActualEpisodesPosition, m_RealEpisodesPosition - m_ActualEpisodesPosition) < 0)
             {
                 m_RealEpisodesPosition = m_ActualEpisodesPosition;
             }

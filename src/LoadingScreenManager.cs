@@ -185,15 +185,15 @@ public class LoadingScreenManager : MonoBehaviour
 		// camera; level targets hand control back in Update after the out animation.
 		if (m_LevelNumber == 0)
 		{
-			if (InfoManager.GetInstance().GetLevelIndex(Application.loadedLevelName) != -1)
+			if (InfoManager.GetInstance().GetPreviousLevelIndex() != -1)
 			{
 				if (InfoManager.GetInstance().m_IsPreviousLevelRestarted)
 				{
-					AnalyticsInterface.LogAnalyticsEventWithContext("step_timing", "context," +  InfoManager.GetInstance().GetLevelIndex(Application.loadedLevelName) + ",location,replay,result,replay,elapsed_time,"  + (Time.time - InfoManager.GetInstance().m_LevelInitTimeStamp));
+					AnalyticsInterface.LogAnalyticsEventWithContext("step_timing", "context," +  InfoManager.GetInstance().GetPreviousLevelIndex() + ",location,replay,result,replay,elapsed_time,"  + (Time.time - InfoManager.GetInstance().m_LevelInitTimeStamp));
 				}
 				else
 				{
-					AnalyticsInterface.LogAnalyticsEventWithContext("step_timing", "context," +  InfoManager.GetInstance().GetLevelIndex(Application.loadedLevelName) + ",location,start,result,quit,elapsed_time,"  + (Time.time - InfoManager.GetInstance().m_LevelInitTimeStamp));
+					AnalyticsInterface.LogAnalyticsEventWithContext("step_timing", "context," +  InfoManager.GetInstance().GetPreviousLevelIndex() + ",location,start,result,quit,elapsed_time,"  + (Time.time - InfoManager.GetInstance().m_LevelInitTimeStamp));
 				}
 			}
 

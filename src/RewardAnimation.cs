@@ -450,7 +450,7 @@ public class RewardAnimation : MonoBehaviour {
         }
 
         int listSize = hintList.Count;
-        int randNum = (int) (Random.value * listSize);
+        int randNum = Random.Range(0, listSize);
          
         StringConst.STR_KEY randomHint = hintList[randNum];
 
@@ -724,7 +724,7 @@ public class RewardAnimation : MonoBehaviour {
         pos.z = -0.01f;
 
         locked.transform.localPosition = pos;
-        locked.transform.rotation = new Quaternion(0,0,0,0);
+        locked.transform.rotation = Quaternion.identity;
 
         ////========================== REAL ICON ============================
 
@@ -737,7 +737,7 @@ public class RewardAnimation : MonoBehaviour {
         pos.z = 0.01f;
 
         real.transform.localPosition = pos;
-        real.transform.rotation = new Quaternion(0,0,0,0);
+        real.transform.rotation = Quaternion.identity;
         //===================================================================
 
         if(m_AchiementPopupList == null)
