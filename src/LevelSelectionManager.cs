@@ -1093,11 +1093,12 @@ public class LevelSelectionManager : MonoBehaviour
                 PopupEpisode(hit.collider.gameObject.transform);
             }
         }
-        // Each drag starts from where the strip is, plus any easing gap still left. This keeps a
-        // new touch from jumping.
+        // Each drag starts from where the strip is, plus any easing gap still left, with no swipe
+        // yet. This keeps a new touch from jumping, and a tap from repeating the last swipe.
         m_EpisodesMagnetBegin = m_ActualEpisodesPosition;
         m_EpisodesMagnetBeginOffset = m_RealEpisodesPosition - m_ActualEpisodesPosition;
         m_CameraMagnetBegin = position;
+        m_EpisodesMagnetUpdate = 0;
     }
 
     public void UnlockAll()

@@ -54,6 +54,9 @@ public class MenuTests : GameTest
         Assert.Equal(1, InfoManager.GetInstance().m_CurrentEpisode);
         Assert.Equal(1, slider.GetChild(2).childCount);
         Assert.True(OnScreen(Word(StringConst.STR_KEY.MORE_LEVELS)));
+        // A tap on the background after a swipe leaves the episode.
+        Run("tap 150 560", "wait 1");
+        Assert.Equal(1, InfoManager.GetInstance().m_CurrentEpisode);
 
         Run("drag 100 320 800 320", "wait 1");
         Assert.Equal(0, InfoManager.GetInstance().m_CurrentEpisode);
