@@ -31,7 +31,7 @@ public static class BurstlyBinding
     }
     static void Answer(string message, string receiver = "#InfoManager")
     {
-        GameObject info = GameObject.Find(receiver);
-        if (info != null) info.SendMessage(message);
+        GameObject target = GameObject.Find(receiver);
+        if (target != null) target.SendMessage(message);
     }
 }
