@@ -120,11 +120,11 @@ public class PopupManager : MonoBehaviour
                         Vector3 position = this.m_PopupWindow.transform.position;
                         // Centre horizontally at 52% of the screen height. This matches the anchor
                         // used in CreatePopup, so a re-anchored window does not jump.
-                        Vector3 vector = InfoManager.GetInstance().GetOrthoCam().ScreenToWorldPoint(new Vector3((float)InfoManager.GetInstance().GetScreenWidth() * 0.5f, (float)InfoManager.GetInstance().GetScreenHeight() * 0.52f, 0f));
+                        Vector3 anchor = InfoManager.GetInstance().GetOrthoCam().ScreenToWorldPoint(new Vector3(InfoManager.GetInstance().GetScreenWidth() * 0.5f, InfoManager.GetInstance().GetScreenHeight() * 0.52f, 0f));
                         // Only x and y are overwritten. The z set at creation (-5, or -30 for the
                         // exit prompt) keeps its depth ordering.
-                        position.x = vector.x;
-                        position.y = vector.y;
+                        position.x = anchor.x;
+                        position.y = anchor.y;
                         this.m_PopupWindow.transform.position = position;
                         break;
                     }
@@ -133,13 +133,13 @@ public class PopupManager : MonoBehaviour
                         // The more-levels screen is anchored to the bottom edge at 49.2% of the
                         // width. On screens narrower than 1.4:1 (e.g. 4:3 = 1.33), y is pinned to
                         // the same -4.41 used in InitMoreLevelsScreen.
-                        Vector3 position2 = InfoManager.GetInstance().GetOrthoCam().ScreenToWorldPoint(new Vector3((float)InfoManager.GetInstance().GetScreenWidth() * 0.492f, 0f, 0f));
-                        position2.z = 0f;
+                        Vector3 position = InfoManager.GetInstance().GetOrthoCam().ScreenToWorldPoint(new Vector3(InfoManager.GetInstance().GetScreenWidth() * 0.492f, 0f, 0f));
+                        position.z = 0f;
                         if (InfoManager.GetInstance().GetScreenAspectRatio() < 1.4f)
                         {
-                            position2.y = -4.41f;
+                            position.y = -4.41f;
                         }
-                        this.m_PopupWindow.transform.position = position2;
+                        this.m_PopupWindow.transform.position = position;
                         break;
                     }
             }
@@ -187,8 +187,7 @@ public class PopupManager : MonoBehaviour
         // Remembers where DismissCurrentPopup(true) should return to. NO_WINDOW means closing
         // leads straight back to the saved touch environment.
         this.m_BackupButton = backup;
-        PopupManager.PopupWindow currentWindow = this.m_CurrentWindow;
-        switch (currentWindow)
+        switch (this.m_CurrentWindow)
         {
             case PopupManager.PopupWindow.BUY_COINS:
                 // The bundle caption concatenates the coin amount and a fixed price text onto the
@@ -287,9 +286,9 @@ public class PopupManager : MonoBehaviour
             case PopupManager.PopupWindow.ANDROID_BACKBUTTON_EXITAPP:
                 this.m_PopupWindow = this.CreatePopup(TextsFile.GetText(StringConst.STR_KEY.STR_EXIT_GAME) + "|||" + TextsFile.GetText(StringConst.STR_KEY.STR_ARE_YOU_SURE), null, StringConst.STR_KEY.YES, false);
                 {
-                    Vector3 localPosition2 = this.m_PopupWindow.transform.localPosition;
-                    localPosition2.z = -30f;
-                    this.m_PopupWindow.transform.localPosition = localPosition2;
+                    Vector3 localPosition = this.m_PopupWindow.transform.localPosition;
+                    localPosition.z = -30f;
+                    this.m_PopupWindow.transform.localPosition = localPosition;
                     PopupManager.playCancelSound();
                     break;
                 }
@@ -353,90 +352,90 @@ public class PopupManager : MonoBehaviour
     /// </summary>
     private GameObject CreatePopup(string title, string confirm = null, StringConst.STR_KEY confirmId = StringConst.STR_KEY.EMPTY, bool _AutoFormat = true)
     {
-        GameObject gameObject;
+        GameObject popup;
         if (confirm != null || confirmId != StringConst.STR_KEY.EMPTY)
         {
             // Resources.Load plus Instantiate returns null here if the prefab path is wrong. The
             // FindChild calls below would then throw.
-            gameObject = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Game_Logic/GUI/_POPUP/gui_TwoButton", typeof(GameObject))) as GameObject;
-            gameObject.name = "popupTwoButton";
+            popup = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Game_Logic/GUI/_POPUP/gui_TwoButton", typeof(GameObject))) as GameObject;
+            popup.name = "popupTwoButton";
         }
         else
         {
-            gameObject = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Game_Logic/GUI/_POPUP/gui_OneButton", typeof(GameObject))) as GameObject;
-            gameObject.name = "popupOneButton";
+            popup = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Game_Logic/GUI/_POPUP/gui_OneButton", typeof(GameObject))) as GameObject;
+            popup.name = "popupOneButton";
         }
         // Pop-ups are parented under the manager's own GameObject, so they share its lifetime.
-        gameObject.transform.parent = base.gameObject.transform;
-        Vector3 vector = InfoManager.GetInstance().GetOrthoCam().ScreenToWorldPoint(new Vector3((float)InfoManager.GetInstance().GetScreenWidth() * 0.5f, (float)InfoManager.GetInstance().GetScreenHeight() * 0.52f, 0f));
+        popup.transform.parent = this.gameObject.transform;
+        Vector3 position = InfoManager.GetInstance().GetOrthoCam().ScreenToWorldPoint(new Vector3(InfoManager.GetInstance().GetScreenWidth() * 0.5f, InfoManager.GetInstance().GetScreenHeight() * 0.52f, 0f));
         // z = -5 places the dialog in front of the menu layers. The dim layer below sits slightly
         // behind the dialog at local z 0.01.
-        vector.z = -5f;
-        gameObject.transform.position = vector;
-        gameObject.transform.FindChild("_DimmScreen").transform.localPosition = new Vector3(0f, 0f, 0.01f);
-        GameObject gameObject2;
+        position.z = -5f;
+        popup.transform.position = position;
+        popup.transform.FindChild("_DimmScreen").transform.localPosition = new Vector3(0f, 0f, 0.01f);
+        GameObject titleText;
         // With autoformat on, text is left-aligned for measuring and then wrapped centred. With it
         // off, text is centred unwrapped, so callers must insert their own "|" line breaks.
         if (_AutoFormat)
         {
-            gameObject2 = TextManager.GetInstance().GetWord(title, TextManager.TextSkin.F_Normal, TextManager.Align.ALeft, null, 1f);
+            titleText = TextManager.GetInstance().GetWord(title, TextManager.TextSkin.F_Normal, TextManager.Align.ALeft, null, 1f);
         }
         else
         {
-            gameObject2 = TextManager.GetInstance().GetWord(title, TextManager.TextSkin.F_Normal, TextManager.Align.ACenter, null, 1f);
+            titleText = TextManager.GetInstance().GetWord(title, TextManager.TextSkin.F_Normal, TextManager.Align.ACenter, null, 1f);
         }
-        gameObject2.name = "Title";
-        gameObject2.transform.parent = gameObject.transform.FindChild("desk").transform;
-        gameObject2.transform.localScale = Vector3.one * 0.28f;
+        titleText.name = "Title";
+        titleText.transform.parent = popup.transform.FindChild("desk").transform;
+        titleText.transform.localScale = Vector3.one * 0.28f;
         if (_AutoFormat)
         {
             // Wrap width is 90% of the half-width of the "mid" panel (its renderer extents).
-            TextManager.GetInstance().Wrapper(gameObject2, gameObject.transform.FindChild("desk").transform.FindChild("mid").renderer.bounds.extents.x * 0.9f, TextManager.Align.ACenter, 0.9f);
+            TextManager.GetInstance().Wrapper(titleText, popup.transform.FindChild("desk").transform.FindChild("mid").renderer.bounds.extents.x * 0.9f, TextManager.Align.ACenter, 0.9f);
             // The title is raised by its own half-height so that multi-line text grows upward from
             // the panel centre. It is pushed 0.2 forward to draw on top of the panel.
-            gameObject2.transform.localPosition = gameObject.transform.FindChild("desk").transform.FindChild("mid").transform.localPosition + Vector3.forward * 0.2f + Vector3.up * (gameObject2.GetComponent<Boundary>().extents.y * 1f);
+            titleText.transform.localPosition = popup.transform.FindChild("desk").transform.FindChild("mid").transform.localPosition + Vector3.forward * 0.2f + Vector3.up * (titleText.GetComponent<Boundary>().extents.y * 1f);
         }
         else
         {
-            gameObject2.transform.localPosition = gameObject.transform.FindChild("desk").transform.FindChild("mid").transform.localPosition + new Vector3(0f, 0.15f, 0.01f);
+            titleText.transform.localPosition = popup.transform.FindChild("desk").transform.FindChild("mid").transform.localPosition + new Vector3(0f, 0.15f, 0.01f);
         }
         if (confirm != null || confirmId != StringConst.STR_KEY.EMPTY)
         {
             string text = ((confirmId != StringConst.STR_KEY.EMPTY) ? TextsFile.GetText(confirmId) : confirm);
             // The back label of a two-button dialog depends on the confirm key. YES pairs with
             // RESTORE and anything else pairs with CONTINUE.
-            StringConst.STR_KEY confirmId2 = ((confirmId != StringConst.STR_KEY.YES) ? StringConst.STR_KEY.CONTINUE : StringConst.STR_KEY.RESTORE);
-            GameObject gameObject3 = TextManager.GetInstance().GetWord(text, TextManager.TextSkin.F_Blue, TextManager.Align.ACenter, null, 1f);
-            gameObject3.name = "GET";
-            gameObject3.transform.parent = gameObject.transform;
+            StringConst.STR_KEY backId = ((confirmId != StringConst.STR_KEY.YES) ? StringConst.STR_KEY.CONTINUE : StringConst.STR_KEY.RESTORE);
+            GameObject confirmLabel = TextManager.GetInstance().GetWord(text, TextManager.TextSkin.F_Blue, TextManager.Align.ACenter, null, 1f);
+            confirmLabel.name = "GET";
+            confirmLabel.transform.parent = popup.transform;
             // Scale the label to a half-height of 0.5, then clamp. For example, extents (2.0,
             // 0.25) gives 2.0; extents (3.0, 0.1) gives 5, then 2.7/3 = 0.9 to keep the half-width
             // at or below 2.7, and finally no more than 2.
-            float num = 0.5f / gameObject3.GetComponent<Boundary>().extents.y;
-            if (num * gameObject3.GetComponent<Boundary>().extents.x > 2.7f)
+            float scale = 0.5f / confirmLabel.GetComponent<Boundary>().extents.y;
+            if (scale * confirmLabel.GetComponent<Boundary>().extents.x > 2.7f)
             {
-                num = 2.7f / gameObject3.GetComponent<Boundary>().extents.x;
+                scale = 2.7f / confirmLabel.GetComponent<Boundary>().extents.x;
             }
-            if (num > 2f)
+            if (scale > 2f)
             {
-                num = 2f;
+                scale = 2f;
             }
-            gameObject3.transform.localScale = Vector3.one * num;
+            confirmLabel.transform.localScale = Vector3.one * scale;
             // The label is parented to the dialog first so that Find searches the dialog's direct
             // children for "confirm". Then it is re-parented under that button, keeping the scale
             // already applied.
-            gameObject3.transform.parent = gameObject3.transform.parent.Find("confirm").transform;
-            gameObject3.transform.localPosition = new Vector3(-0.01f, 0f, 0.01f);
-            this.SetBackButton(confirmId2, gameObject);
+            confirmLabel.transform.parent = confirmLabel.transform.parent.Find("confirm").transform;
+            confirmLabel.transform.localPosition = new Vector3(-0.01f, 0f, 0.01f);
+            this.SetBackButton(backId, popup);
             // Two-button dialogs use a slightly smaller title (0.25 against 0.28) to leave room
             // for the second button.
-            gameObject2.transform.localScale = Vector3.one * 0.25f;
+            titleText.transform.localScale = Vector3.one * 0.25f;
         }
         else
         {
-            this.SetBackButton(StringConst.STR_KEY.OK, gameObject);
+            this.SetBackButton(StringConst.STR_KEY.OK, popup);
         }
-        return gameObject;
+        return popup;
     }
 
     /// <summary>
@@ -445,21 +444,21 @@ public class PopupManager : MonoBehaviour
     /// </summary>
     public void SetBackButton(StringConst.STR_KEY txt, GameObject parent)
     {
-        GameObject gameObject = TextManager.GetInstance().GetWord(TextsFile.GetText(txt), TextManager.TextSkin.F_Blue, TextManager.Align.ACenter, null, 1f);
-        gameObject.name = "BACK";
-        gameObject.transform.parent = parent.transform;
-        float num = 0.5f / gameObject.GetComponent<Boundary>().extents.y;
-        if (num * gameObject.GetComponent<Boundary>().extents.x > 2.7f)
+        GameObject label = TextManager.GetInstance().GetWord(TextsFile.GetText(txt), TextManager.TextSkin.F_Blue, TextManager.Align.ACenter, null, 1f);
+        label.name = "BACK";
+        label.transform.parent = parent.transform;
+        float scale = 0.5f / label.GetComponent<Boundary>().extents.y;
+        if (scale * label.GetComponent<Boundary>().extents.x > 2.7f)
         {
-            num = 2.7f / gameObject.GetComponent<Boundary>().extents.x;
+            scale = 2.7f / label.GetComponent<Boundary>().extents.x;
         }
-        if (num > 2f)
+        if (scale > 2f)
         {
-            num = 2f;
+            scale = 2f;
         }
-        gameObject.transform.localScale = Vector3.one * num;
-        gameObject.transform.parent = gameObject.transform.parent.Find("exit").transform;
-        gameObject.transform.localPosition = new Vector3(-0.01f, 0f, 0.01f);
+        label.transform.localScale = Vector3.one * scale;
+        label.transform.parent = label.transform.parent.Find("exit").transform;
+        label.transform.localPosition = new Vector3(-0.01f, 0f, 0.01f);
     }
 
     /// <summary>
@@ -708,7 +707,7 @@ public class PopupManager : MonoBehaviour
         {
             this.m_LangId = 0;
         }
-        InfoManager.GetInstance().ButtonPressed((InfoManager.ButtonType)((int)(InfoManager.ButtonType.OptionsLanguageEnglish + this.m_LangId)));
+        InfoManager.GetInstance().ButtonPressed(InfoManager.ButtonType.OptionsLanguageEnglish + this.m_LangId);
         InfoManager.GetInstance().SetOption(InfoManager.OptionsMenu.LANGUAGE, this.m_LangId);
         this.UpdateOptionWindov(false);
     }
@@ -717,8 +716,7 @@ public class PopupManager : MonoBehaviour
     {
         // The Android back-button prompts hand control back through TouchManager before the window
         // is destroyed, using the environment saved when the prompt opened.
-        PopupManager.PopupWindow currentWindow = this.m_CurrentWindow;
-        if (currentWindow == PopupManager.PopupWindow.ANDROID_BACKBUTTON_EXITAPP || currentWindow == PopupManager.PopupWindow.ANDROID_BACKBUTTON_BACKTOMENU)
+        if (this.m_CurrentWindow == PopupManager.PopupWindow.ANDROID_BACKBUTTON_EXITAPP || this.m_CurrentWindow == PopupManager.PopupWindow.ANDROID_BACKBUTTON_BACKTOMENU)
         {
             TouchManager.GetInstance().GoBackToAppFromGeneralPopup(this.m_SavedTouchEnviroment, false);
         }
@@ -730,20 +728,19 @@ public class PopupManager : MonoBehaviour
         // restoring the saved touch environment.
         if (backButon && this.m_BackupButton != PopupManager.PopupWindow.NO_WINDOW)
         {
-            currentWindow = this.m_BackupButton;
-            if (currentWindow == PopupManager.PopupWindow.MENU_OPTIONS)
+            if (this.m_BackupButton == PopupManager.PopupWindow.MENU_OPTIONS)
             {
                 // Each rebuilt target is created with back target NO_WINDOW. The chain is one
                 // level deep, and the touch environment stays POPUP.
                 this.CreateWindow(PopupManager.PopupWindow.MENU_OPTIONS, PopupManager.PopupWindow.NO_WINDOW, null, 0f);
                 return;
             }
-            if (currentWindow == PopupManager.PopupWindow.CREDITS_AND_PRIVACY)
+            if (this.m_BackupButton == PopupManager.PopupWindow.CREDITS_AND_PRIVACY)
             {
                 this.CreateWindow(PopupManager.PopupWindow.CREDITS_AND_PRIVACY, PopupManager.PopupWindow.NO_WINDOW, null, 0f);
                 return;
             }
-            switch (currentWindow)
+            switch (this.m_BackupButton)
             {
                 case PopupManager.PopupWindow.MORE_LEVELS_SCREEN:
                     this.CreateWindow(PopupManager.PopupWindow.MORE_LEVELS_SCREEN, PopupManager.PopupWindow.NO_WINDOW, null, 0f);
@@ -770,30 +767,28 @@ public class PopupManager : MonoBehaviour
         LevelSelectionManager.GetInstance().HideMenu(true, false);
         LevelSelectionManager.GetInstance().ShowBanerAndBuy(true);
         SfxManager.GetInstance().Init();
-        GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Game_Logic/GUI/_POPUP/gui_popup_options", typeof(GameObject))) as GameObject;
-        gameObject.name = "gui_popup_options";
-        gameObject.transform.parent = base.gameObject.transform;
-        Vector3 vector = InfoManager.GetInstance().GetOrthoCam().ScreenToWorldPoint(new Vector3((float)InfoManager.GetInstance().GetScreenWidth() * 0.5f, (float)InfoManager.GetInstance().GetScreenHeight() * 0.5f, 0f));
-        gameObject.transform.position = vector;
-        Transform transform = gameObject.transform.Find("confirm");
-        transform.transform.localScale = Vector3.one * 1.08f;
-        GameObject gameObject2 = gameObject.transform.FindChild("gui_bar_episodename").gameObject;
-        gameObject2.active = false;
+        GameObject options = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Game_Logic/GUI/_POPUP/gui_popup_options", typeof(GameObject))) as GameObject;
+        options.name = "gui_popup_options";
+        options.transform.parent = this.gameObject.transform;
+        Vector3 position = InfoManager.GetInstance().GetOrthoCam().ScreenToWorldPoint(new Vector3(InfoManager.GetInstance().GetScreenWidth() * 0.5f, InfoManager.GetInstance().GetScreenHeight() * 0.5f, 0f));
+        options.transform.position = position;
+        options.transform.Find("confirm").localScale = Vector3.one * 1.08f;
+        options.transform.FindChild("gui_bar_episodename").gameObject.active = false;
         Camera orthoCam = InfoManager.GetInstance().GetOrthoCam();
-        GameObject gameObject3 = gameObject.transform.FindChild("gui_panel_top").gameObject;
-        vector = orthoCam.ScreenToWorldPoint(new Vector3((float)InfoManager.GetInstance().GetScreenWidth() * 0.5f, (float)InfoManager.GetInstance().GetScreenHeight(), 0f));
+        GameObject panel = options.transform.FindChild("gui_panel_top").gameObject;
+        position = orthoCam.ScreenToWorldPoint(new Vector3(InfoManager.GetInstance().GetScreenWidth() * 0.5f, InfoManager.GetInstance().GetScreenHeight(), 0f));
         // The top panel hangs 0.71 world units below the top edge of the screen.
-        vector.y -= 0.71f;
-        gameObject3.transform.position = vector;
-        gameObject3 = gameObject.transform.FindChild("gui_panel_bottom").gameObject;
-        vector = orthoCam.ScreenToWorldPoint(new Vector3((float)InfoManager.GetInstance().GetScreenWidth() * 0.5f, 0f, 0f));
-        Vector3 vector2 = gameObject3.renderer.bounds.extents * 2f;
+        position.y -= 0.71f;
+        panel.transform.position = position;
+        panel = options.transform.FindChild("gui_panel_bottom").gameObject;
+        position = orthoCam.ScreenToWorldPoint(new Vector3(InfoManager.GetInstance().GetScreenWidth() * 0.5f, 0f, 0f));
+        Vector3 size = panel.renderer.bounds.extents * 2f;
         // The bottom panel's centre is placed a quarter of its height below the bottom edge. Half
         // of it rests above the edge and a quarter hangs off-screen.
-        vector.y -= vector2.y * 0.25f;
-        gameObject3.transform.position = vector;
-        this.WriteTextsToOptionsButtons(gameObject);
-        return gameObject;
+        position.y -= size.y * 0.25f;
+        panel.transform.position = position;
+        this.WriteTextsToOptionsButtons(options);
+        return options;
     }
 
     /// <summary>
@@ -805,40 +800,36 @@ public class PopupManager : MonoBehaviour
     {
         if (opt.transform.FindChild("language").transform.childCount > 0)
         {
-            GameObject gameObject = opt.transform.FindChild("language").transform.GetChild(0).gameObject;
-            UnityEngine.Object.Destroy(gameObject);
+            UnityEngine.Object.Destroy(opt.transform.FindChild("language").transform.GetChild(0).gameObject);
         }
-        GameObject gameObject2 = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.LANGUAGE), TextManager.TextSkin.F_Normal, TextManager.Align.ACenter, null, 1f);
-        gameObject2.transform.parent = opt.transform.FindChild("language").transform;
-        Bounds renderer = opt.transform.FindChild("language").renderer.bounds;
-        Vector3 vector = renderer.extents * 2f;
-        Vector3 vector2 = Vector3.zero;
-        vector2.x += vector.x * 0.01f;
-        vector2.z = 0.01f;
-        vector2.y = 0.007f;
-        gameObject2.transform.localPosition = vector2;
-        gameObject2.transform.localScale = Vector3.one * 0.25f;
+        GameObject languageLabel = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.LANGUAGE), TextManager.TextSkin.F_Normal, TextManager.Align.ACenter, null, 1f);
+        languageLabel.transform.parent = opt.transform.FindChild("language").transform;
+        Vector3 size = opt.transform.FindChild("language").renderer.bounds.extents * 2f;
+        Vector3 position = Vector3.zero;
+        position.x += size.x * 0.01f;
+        position.z = 0.01f;
+        position.y = 0.007f;
+        languageLabel.transform.localPosition = position;
+        languageLabel.transform.localScale = Vector3.one * 0.25f;
         if (opt.transform.FindChild("resetProfile").transform.childCount > 0)
         {
-            GameObject gameObject3 = opt.transform.FindChild("resetProfile").transform.GetChild(0).gameObject;
-            UnityEngine.Object.Destroy(gameObject3);
+            UnityEngine.Object.Destroy(opt.transform.FindChild("resetProfile").transform.GetChild(0).gameObject);
         }
-        GameObject gameObject4 = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.RESET_PROFILE), TextManager.TextSkin.F_Blue, TextManager.Align.ACenter, null, 1f);
-        gameObject4.transform.parent = opt.transform.FindChild("resetProfile").transform;
-        gameObject4.transform.localPosition = Vector3.zero + Vector3.up * 0.009f;
-        gameObject4.transform.localScale = Vector3.one * 0.2f;
+        GameObject resetLabel = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.RESET_PROFILE), TextManager.TextSkin.F_Blue, TextManager.Align.ACenter, null, 1f);
+        resetLabel.transform.parent = opt.transform.FindChild("resetProfile").transform;
+        resetLabel.transform.localPosition = Vector3.zero + Vector3.up * 0.009f;
+        resetLabel.transform.localScale = Vector3.one * 0.2f;
         if (opt.transform.FindChild("unlockAll").transform.childCount > 0)
         {
-            GameObject gameObject5 = opt.transform.FindChild("unlockAll").transform.GetChild(0).gameObject;
-            UnityEngine.Object.Destroy(gameObject5);
+            UnityEngine.Object.Destroy(opt.transform.FindChild("unlockAll").transform.GetChild(0).gameObject);
         }
-        GameObject gameObject6 = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.STR_CREDITS_TITLE), TextManager.TextSkin.F_Blue, TextManager.Align.ALeft, null, 1f);
-        gameObject6.transform.parent = opt.transform.FindChild("unlockAll").transform;
-        gameObject6.transform.localScale = Vector3.one * 0.17f;
-        TextManager.GetInstance().Wrapper(gameObject6, gameObject6.transform.parent.renderer.bounds.extents.x, TextManager.Align.ACenter, 0.8f);
+        GameObject creditsLabel = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.STR_CREDITS_TITLE), TextManager.TextSkin.F_Blue, TextManager.Align.ALeft, null, 1f);
+        creditsLabel.transform.parent = opt.transform.FindChild("unlockAll").transform;
+        creditsLabel.transform.localScale = Vector3.one * 0.17f;
+        TextManager.GetInstance().Wrapper(creditsLabel, creditsLabel.transform.parent.renderer.bounds.extents.x, TextManager.Align.ACenter, 0.8f);
         // Two-line credits labels sit higher (0.03 against 0.012) so the wrapped block stays
         // centred on the button.
-        gameObject6.transform.localPosition = Vector3.zero + ((gameObject6.GetComponent<Boundary>().GetTextData().m_Rows > 1) ? (Vector3.up * 0.03f) : (Vector3.up * 0.012f));
+        creditsLabel.transform.localPosition = Vector3.zero + ((creditsLabel.GetComponent<Boundary>().GetTextData().m_Rows > 1) ? (Vector3.up * 0.03f) : (Vector3.up * 0.012f));
     }
 
     private void UpdateOptionWindov(bool isNew)
@@ -902,68 +893,66 @@ public class PopupManager : MonoBehaviour
         LevelSelectionManager.GetInstance().m_GUIMenu.transform.FindChild("menuOptions").gameObject.active = false;
         LevelSelectionManager.GetInstance().ShowBanerAndBuy(true);
         Camera orthoCam = InfoManager.GetInstance().GetOrthoCam();
-        GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Game_Logic/GUI/_POPUP/gui_more_levels", typeof(GameObject))) as GameObject;
+        GameObject screen = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Game_Logic/GUI/_POPUP/gui_more_levels", typeof(GameObject))) as GameObject;
         // Anchored at 49.2% of the width on the bottom edge. On narrow aspects (below 1.4) the y
         // is pinned and the screenshots are enlarged to scale 7.
-        Vector3 vector = orthoCam.ScreenToWorldPoint(new Vector3((float)InfoManager.GetInstance().GetScreenWidth() * 0.492f, 0f, 0f));
-        vector.z = 0f;
+        Vector3 position = orthoCam.ScreenToWorldPoint(new Vector3(InfoManager.GetInstance().GetScreenWidth() * 0.492f, 0f, 0f));
+        position.z = 0f;
         if (InfoManager.GetInstance().GetScreenAspectRatio() < 1.4f)
         {
-            vector.y = -4.41f;
-            gameObject.transform.FindChild("gui_litescreenshots").transform.localScale = Vector3.one * 7f;
+            position.y = -4.41f;
+            screen.transform.FindChild("gui_litescreenshots").transform.localScale = Vector3.one * 7f;
         }
-        gameObject.transform.position = vector;
+        screen.transform.position = position;
         // The animation speed is divided by the in-game time scale so the preview plays at normal
         // speed while game time is scaled. A time scale of 0 would make this infinite.
-        gameObject.transform.FindChild("gui_litescreenshots").animation["Take 001"].speed = 1f / InfoManager.GetInstance().m_InGameTimeScale;
-        Transform transform = gameObject.transform.FindChild("gui_litescreenshots").transform.FindChild("gui_lite_tablefeatures").transform;
-        Bounds renderer = transform.renderer.bounds;
-        Vector3 extents = renderer.extents;
-        GameObject gameObject2 = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.ML_CAPTION), TextManager.TextSkin.F_Blue, TextManager.Align.ACenter, null, 1f);
-        gameObject2.transform.parent = transform;
+        screen.transform.FindChild("gui_litescreenshots").animation["Take 001"].speed = 1f / InfoManager.GetInstance().m_InGameTimeScale;
+        Transform features = screen.transform.FindChild("gui_litescreenshots").transform.FindChild("gui_lite_tablefeatures").transform;
+        GameObject caption = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.ML_CAPTION), TextManager.TextSkin.F_Blue, TextManager.Align.ACenter, null, 1f);
+        caption.transform.parent = features;
         Vector3 localPosition = new Vector3(-0.0117f, 0.163f, 0.1f);
-        gameObject2.transform.localPosition = localPosition;
-        gameObject2.transform.localScale = Vector3.one * 0.21f;
-        float num = 0.2f;
+        caption.transform.localPosition = localPosition;
+        caption.transform.localScale = Vector3.one * 0.21f;
+        float rowScale = 0.2f;
         // Rows wrap to 115% of the panel half-width, or 120% on narrow screens.
-        float num2 = 1.15f;
+        float wrapFactor = 1.15f;
         if (InfoManager.GetInstance().GetScreenAspectRatio() < 1.4f)
         {
-            num2 = 1.2f;
+            wrapFactor = 1.2f;
         }
-        GameObject gameObject3 = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Game_Logic/GUI/_POPUP/gui_lite_star01", typeof(GameObject))) as GameObject;
-        gameObject3.transform.parent = transform;
+        GameObject star1 = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Game_Logic/GUI/_POPUP/gui_lite_star01", typeof(GameObject))) as GameObject;
+        star1.transform.parent = features;
         localPosition = new Vector3(0.454f, 0.083f, 0.01f);
-        gameObject3.transform.localScale = Vector3.one;
-        gameObject3.transform.localPosition = localPosition;
-        GameObject gameObject4 = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.ML_ROW1), TextManager.TextSkin.F_White, TextManager.Align.ALeft, null, 1f);
-        TextManager.GetInstance().Wrapper(gameObject4, transform.renderer.bounds.extents.x * num2, TextManager.Align.ALeft, 1.1f);
-        gameObject4.transform.parent = transform;
+        star1.transform.localScale = Vector3.one;
+        star1.transform.localPosition = localPosition;
+        GameObject row1 = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.ML_ROW1), TextManager.TextSkin.F_White, TextManager.Align.ALeft, null, 1f);
+        TextManager.GetInstance().Wrapper(row1, features.renderer.bounds.extents.x * wrapFactor, TextManager.Align.ALeft, 1.1f);
+        row1.transform.parent = features;
         // Each feature row sits 0.06 left of its star icon. Rows wrapped onto two lines are raised
         // by 0.016 to stay aligned with the icon.
-        gameObject4.transform.localPosition = localPosition + Vector3.left * 0.06f + Vector3.up * ((gameObject4.GetComponent<Boundary>().GetTextData().m_Rows > 1) ? 0.016f : 0f);
-        gameObject4.transform.localScale = Vector3.one * num;
-        GameObject gameObject5 = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Game_Logic/GUI/_POPUP/gui_lite_star02", typeof(GameObject))) as GameObject;
-        gameObject5.transform.parent = transform;
+        row1.transform.localPosition = localPosition + Vector3.left * 0.06f + Vector3.up * ((row1.GetComponent<Boundary>().GetTextData().m_Rows > 1) ? 0.016f : 0f);
+        row1.transform.localScale = Vector3.one * rowScale;
+        GameObject star2 = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Game_Logic/GUI/_POPUP/gui_lite_star02", typeof(GameObject))) as GameObject;
+        star2.transform.parent = features;
         localPosition = new Vector3(0.454f, -0.0074f, 0.01f);
-        gameObject5.transform.localScale = Vector3.one;
-        gameObject5.transform.localPosition = localPosition;
-        GameObject gameObject6 = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.ML_ROW2), TextManager.TextSkin.F_White, TextManager.Align.ALeft, null, 1f);
-        TextManager.GetInstance().Wrapper(gameObject6, transform.renderer.bounds.extents.x * num2, TextManager.Align.ALeft, 1.1f);
-        gameObject6.transform.parent = transform;
-        gameObject6.transform.localPosition = localPosition + Vector3.left * 0.06f + Vector3.up * ((gameObject6.GetComponent<Boundary>().GetTextData().m_Rows > 1) ? 0.016f : 0f);
-        gameObject6.transform.localScale = Vector3.one * num;
-        GameObject gameObject7 = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Game_Logic/GUI/_POPUP/gui_lite_star03", typeof(GameObject))) as GameObject;
-        gameObject7.transform.parent = transform;
+        star2.transform.localScale = Vector3.one;
+        star2.transform.localPosition = localPosition;
+        GameObject row2 = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.ML_ROW2), TextManager.TextSkin.F_White, TextManager.Align.ALeft, null, 1f);
+        TextManager.GetInstance().Wrapper(row2, features.renderer.bounds.extents.x * wrapFactor, TextManager.Align.ALeft, 1.1f);
+        row2.transform.parent = features;
+        row2.transform.localPosition = localPosition + Vector3.left * 0.06f + Vector3.up * ((row2.GetComponent<Boundary>().GetTextData().m_Rows > 1) ? 0.016f : 0f);
+        row2.transform.localScale = Vector3.one * rowScale;
+        GameObject star3 = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Game_Logic/GUI/_POPUP/gui_lite_star03", typeof(GameObject))) as GameObject;
+        star3.transform.parent = features;
         localPosition = new Vector3(0.454f, -0.102f, 0.01f);
-        gameObject7.transform.localScale = Vector3.one;
-        gameObject7.transform.localPosition = localPosition;
-        GameObject gameObject8 = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.ML_ROW3), TextManager.TextSkin.F_White, TextManager.Align.ALeft, null, 1f);
-        TextManager.GetInstance().Wrapper(gameObject8, transform.renderer.bounds.extents.x * num2, TextManager.Align.ALeft, 1.1f);
-        gameObject8.transform.parent = transform;
-        gameObject8.transform.localPosition = localPosition + Vector3.left * 0.06f + Vector3.up * ((gameObject8.GetComponent<Boundary>().GetTextData().m_Rows > 1) ? 0.016f : 0f);
-        gameObject8.transform.localScale = Vector3.one * num;
-        return gameObject;
+        star3.transform.localScale = Vector3.one;
+        star3.transform.localPosition = localPosition;
+        GameObject row3 = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.ML_ROW3), TextManager.TextSkin.F_White, TextManager.Align.ALeft, null, 1f);
+        TextManager.GetInstance().Wrapper(row3, features.renderer.bounds.extents.x * wrapFactor, TextManager.Align.ALeft, 1.1f);
+        row3.transform.parent = features;
+        row3.transform.localPosition = localPosition + Vector3.left * 0.06f + Vector3.up * ((row3.GetComponent<Boundary>().GetTextData().m_Rows > 1) ? 0.016f : 0f);
+        row3.transform.localScale = Vector3.one * rowScale;
+        return screen;
     }
 
     /// <summary>
@@ -972,140 +961,136 @@ public class PopupManager : MonoBehaviour
     /// </summary>
     public GameObject CreateEpisodeEndPopup(StringConst.STR_KEY _text)
     {
-        GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Game_Logic/GUI/_POPUP/EpisodeFinished", typeof(GameObject))) as GameObject;
-        Transform transform = gameObject.transform.FindChild("gui_episodefinished").transform.FindChild("gui_episodefinished").transform;
-        gameObject.transform.FindChild("_DimmScreen").gameObject.active = false;
+        GameObject popup = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Game_Logic/GUI/_POPUP/EpisodeFinished", typeof(GameObject))) as GameObject;
+        Transform panel = popup.transform.FindChild("gui_episodefinished").transform.FindChild("gui_episodefinished").transform;
+        popup.transform.FindChild("_DimmScreen").gameObject.active = false;
         if (GameObject.Find("gui_BuyFullButton") != null)
         {
             // The buy-full-version button is hidden, if one is found in the scene, while the
             // congratulations are shown.
             GUI_Effects.ActiveTransform(GameObject.Find("gui_BuyFullButton").transform, false);
         }
-        GameObject gameObject2 = gameObject.transform.FindChild("exit").gameObject;
+        GameObject confirm = popup.transform.FindChild("exit").gameObject;
         // The prefab's exit button is renamed "confirm", so TouchHandling routes it to the
         // episode-end confirm branch, which loads level 0.
-        gameObject2.name = "confirm";
-        gameObject2.transform.parent = transform;
-        GameObject gameObject3 = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.CONTINUE), TextManager.TextSkin.F_Yellow, TextManager.Align.ACenter, null, 1f);
-        gameObject3.transform.parent = gameObject2.transform;
-        gameObject3.transform.localPosition = new Vector3(-0.01f, 0f, 0.01f);
+        confirm.name = "confirm";
+        confirm.transform.parent = panel;
+        GameObject continueLabel = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.CONTINUE), TextManager.TextSkin.F_Yellow, TextManager.Align.ACenter, null, 1f);
+        continueLabel.transform.parent = confirm.transform;
+        continueLabel.transform.localPosition = new Vector3(-0.01f, 0f, 0.01f);
         InfoManager.GetInstance().FireworksEffect(InfoManager.FireworksType.EPISODE_FINISHED);
-        gameObject3.transform.localScale = Vector3.one * 0.25f;
-        GameObject gameObject4 = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.CONGRATULATIONS), TextManager.TextSkin.F_Yellow, TextManager.Align.ACenter, null, 1f);
-        gameObject4.transform.parent = transform;
-        gameObject4.transform.localScale = Vector3.one * 0.26f;
-        gameObject4.transform.localPosition = new Vector3(0f, 0.2f, 0.01f);
+        continueLabel.transform.localScale = Vector3.one * 0.25f;
+        GameObject congratulations = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.CONGRATULATIONS), TextManager.TextSkin.F_Yellow, TextManager.Align.ACenter, null, 1f);
+        congratulations.transform.parent = panel;
+        congratulations.transform.localScale = Vector3.one * 0.26f;
+        congratulations.transform.localPosition = new Vector3(0f, 0.2f, 0.01f);
         _text = StringConst.STR_KEY.EPISODE_END_FREE;
-        GameObject gameObject5 = TextManager.GetInstance().GetWord(TextsFile.GetText(_text), TextManager.TextSkin.F_White, TextManager.Align.ACenter, null, 1f);
-        gameObject5.transform.parent = transform;
-        gameObject5.transform.localScale = Vector3.one * 0.15f;
-        gameObject5.transform.localPosition = new Vector3(0f, 0.112f, 0.01f);
-        TextManager.GetInstance().Wrapper(gameObject5, transform.renderer.bounds.extents.x * 1.1f, TextManager.Align.ACenter, 1f);
+        GameObject message = TextManager.GetInstance().GetWord(TextsFile.GetText(_text), TextManager.TextSkin.F_White, TextManager.Align.ACenter, null, 1f);
+        message.transform.parent = panel;
+        message.transform.localScale = Vector3.one * 0.15f;
+        message.transform.localPosition = new Vector3(0f, 0.112f, 0.01f);
+        TextManager.GetInstance().Wrapper(message, panel.renderer.bounds.extents.x * 1.1f, TextManager.Align.ACenter, 1f);
         ScoreManager.GetInstance().HideRewardScreen();
         SfxManager.GetInstance().Play(SfxManager.Sounds.TS_Stage_Cleared_1a, 1f, 0.8f);
-        return gameObject;
+        return popup;
     }
 
     private GameObject CreateCreditsAndPrivacy()
     {
         LevelSelectionManager.GetInstance().ShowBanerAndBuy(false);
-        GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Game_Logic/GUI/_POPUP/CreditsAndPrivacy", typeof(GameObject))) as GameObject;
+        GameObject credits = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Game_Logic/GUI/_POPUP/CreditsAndPrivacy", typeof(GameObject))) as GameObject;
         Camera orthoCam = InfoManager.GetInstance().GetOrthoCam();
-        GameObject gameObject2 = gameObject.transform.FindChild("top").gameObject;
-        Vector3 vector = orthoCam.ScreenToWorldPoint(new Vector3((float)InfoManager.GetInstance().GetScreenWidth() * 0.5f, (float)InfoManager.GetInstance().GetScreenHeight(), 0f)) + Vector3.down * 0.1f;
-        gameObject2.transform.position = vector;
-        gameObject2 = gameObject.transform.FindChild("down").gameObject;
-        vector = orthoCam.ScreenToWorldPoint(new Vector3((float)InfoManager.GetInstance().GetScreenWidth() * 0.5f, 0f, 0f));
-        Vector3 vector2 = gameObject.transform.FindChild("down").transform.FindChild("gui_panel_bottom").renderer.bounds.extents * 2f;
-        vector.y -= vector2.y * 0.25f;
-        gameObject2.transform.position = vector;
-        Vector3 localPosition = gameObject2.transform.localPosition;
+        GameObject part = credits.transform.FindChild("top").gameObject;
+        Vector3 position = orthoCam.ScreenToWorldPoint(new Vector3(InfoManager.GetInstance().GetScreenWidth() * 0.5f, InfoManager.GetInstance().GetScreenHeight(), 0f)) + Vector3.down * 0.1f;
+        part.transform.position = position;
+        part = credits.transform.FindChild("down").gameObject;
+        position = orthoCam.ScreenToWorldPoint(new Vector3(InfoManager.GetInstance().GetScreenWidth() * 0.5f, 0f, 0f));
+        Vector3 size = credits.transform.FindChild("down").transform.FindChild("gui_panel_bottom").renderer.bounds.extents * 2f;
+        position.y -= size.y * 0.25f;
+        part.transform.position = position;
+        Vector3 localPosition = part.transform.localPosition;
         localPosition.z = 0f;
-        gameObject2.transform.localPosition = localPosition;
-        gameObject2 = gameObject2.transform.FindChild("gui_menu_alien01").gameObject;
-        Bounds renderer = gameObject2.renderer.bounds;
-        vector2 = renderer.extents;
-        vector = orthoCam.ScreenToWorldPoint(new Vector3((float)InfoManager.GetInstance().GetScreenWidth(), 0f, 0f));
+        part.transform.localPosition = localPosition;
+        part = part.transform.FindChild("gui_menu_alien01").gameObject;
+        Vector3 extents = part.renderer.bounds.extents;
+        position = orthoCam.ScreenToWorldPoint(new Vector3(InfoManager.GetInstance().GetScreenWidth(), 0f, 0f));
         // The aliens are placed relative to screen corners by multiples of their own half-size.
         // For example, half-width 0.5 puts alien01 0.65 in from the right edge.
-        vector.x -= vector2.x * 1.3f;
-        vector.y += vector2.y * 1.6f;
-        vector.z = -0.05f;
-        gameObject2.transform.position = vector;
-        gameObject2 = gameObject.transform.FindChild("down").gameObject.transform.FindChild("gui_menu_alien02").gameObject;
-        Bounds renderer2 = gameObject2.renderer.bounds;
-        vector2 = renderer2.extents;
-        vector = orthoCam.ScreenToWorldPoint(new Vector3(0f, 0f, 0f));
-        vector.x += vector2.x * 1.3f;
-        vector.y += vector2.y * 1.45f;
-        vector.z = -0.05f;
-        gameObject2.transform.position = vector;
-        gameObject2 = gameObject.transform.FindChild("down").gameObject.transform.FindChild("gui_menu_alien03").gameObject;
-        Bounds renderer3 = gameObject2.renderer.bounds;
-        vector2 = renderer3.extents;
-        vector = orthoCam.ScreenToWorldPoint(new Vector3(0f, 0f, 0f));
-        vector.x += vector2.x * 2.52f;
-        vector.y += vector2.y * 1.25f;
-        vector.z = -0.15f;
-        gameObject2.transform.position = vector;
-        gameObject2 = gameObject.transform.FindChild("top").gameObject.transform.FindChild("close_credits").gameObject;
-        gameObject2.name = "confirm";
-        gameObject2.transform.localScale = Vector3.one * 1.45f;
+        position.x -= extents.x * 1.3f;
+        position.y += extents.y * 1.6f;
+        position.z = -0.05f;
+        part.transform.position = position;
+        part = credits.transform.FindChild("down").gameObject.transform.FindChild("gui_menu_alien02").gameObject;
+        extents = part.renderer.bounds.extents;
+        position = orthoCam.ScreenToWorldPoint(new Vector3(0f, 0f, 0f));
+        position.x += extents.x * 1.3f;
+        position.y += extents.y * 1.45f;
+        position.z = -0.05f;
+        part.transform.position = position;
+        part = credits.transform.FindChild("down").gameObject.transform.FindChild("gui_menu_alien03").gameObject;
+        extents = part.renderer.bounds.extents;
+        position = orthoCam.ScreenToWorldPoint(new Vector3(0f, 0f, 0f));
+        position.x += extents.x * 2.52f;
+        position.y += extents.y * 1.25f;
+        position.z = -0.15f;
+        part.transform.position = position;
+        part = credits.transform.FindChild("top").gameObject.transform.FindChild("close_credits").gameObject;
+        part.name = "confirm";
+        part.transform.localScale = Vector3.one * 1.45f;
         // The close button is pinned to the top-left corner, offset by its half-size so it sits
         // fully on screen at z -1.
-        gameObject2.transform.position = InfoManager.GetInstance().GetOrthoCam().ScreenToWorldPoint(Vector3.up * (float)Screen.height) + new Vector3(gameObject2.renderer.bounds.extents.x, -gameObject2.renderer.bounds.extents.y, -1f);
-        Transform transform = gameObject.transform.FindChild("top").gameObject.transform.FindChild("gui_bar_episodename").transform;
-        transform.gameObject.active = false;
-        gameObject2 = gameObject.transform.FindChild("privacy").gameObject;
-        vector = orthoCam.ScreenToWorldPoint(new Vector3((float)InfoManager.GetInstance().GetScreenWidth() * 0.75f, 0f, 0f));
-        vector.y += gameObject2.renderer.bounds.extents.y;
-        gameObject2.transform.position = vector;
-        GameObject gameObject3 = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.STR_POLICIES_SHORT), TextManager.TextSkin.F_Blue, TextManager.Align.ALeft, null, 1f);
-        gameObject3.transform.parent = gameObject2.transform;
-        TextManager.GetInstance().Wrapper(gameObject3, gameObject2.transform.renderer.bounds.extents.x * 0.85f, TextManager.Align.ACenter, 1.25f);
+        part.transform.position = InfoManager.GetInstance().GetOrthoCam().ScreenToWorldPoint(Vector3.up * Screen.height) + new Vector3(part.renderer.bounds.extents.x, -part.renderer.bounds.extents.y, -1f);
+        credits.transform.FindChild("top").gameObject.transform.FindChild("gui_bar_episodename").gameObject.active = false;
+        part = credits.transform.FindChild("privacy").gameObject;
+        position = orthoCam.ScreenToWorldPoint(new Vector3(InfoManager.GetInstance().GetScreenWidth() * 0.75f, 0f, 0f));
+        position.y += part.renderer.bounds.extents.y;
+        part.transform.position = position;
+        GameObject privacyLabel = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.STR_POLICIES_SHORT), TextManager.TextSkin.F_Blue, TextManager.Align.ALeft, null, 1f);
+        privacyLabel.transform.parent = part.transform;
+        TextManager.GetInstance().Wrapper(privacyLabel, part.transform.renderer.bounds.extents.x * 0.85f, TextManager.Align.ACenter, 1.25f);
         // Label size depends on the wrapped row count: 1 row uses 0.18 at +0.01, 2 rows use 0.18
         // at +0.025, and 3 or more use 0.16 at +0.04.
-        if (gameObject3.GetComponent<Boundary>().GetTextData().m_Rows == 1)
+        if (privacyLabel.GetComponent<Boundary>().GetTextData().m_Rows == 1)
         {
-            gameObject3.transform.localPosition = Vector3.zero + Vector3.up * 0.01f;
-            gameObject3.transform.localScale = Vector3.one * 0.18f;
+            privacyLabel.transform.localPosition = Vector3.zero + Vector3.up * 0.01f;
+            privacyLabel.transform.localScale = Vector3.one * 0.18f;
         }
-        else if (gameObject3.GetComponent<Boundary>().GetTextData().m_Rows > 2)
+        else if (privacyLabel.GetComponent<Boundary>().GetTextData().m_Rows > 2)
         {
-            gameObject3.transform.localPosition = Vector3.zero + Vector3.up * 0.04f;
-            gameObject3.transform.localScale = Vector3.one * 0.16f;
-        }
-        else
-        {
-            gameObject3.transform.localPosition = Vector3.zero + Vector3.up * 0.025f;
-            gameObject3.transform.localScale = Vector3.one * 0.18f;
-        }
-        gameObject2 = gameObject.transform.FindChild("term").gameObject;
-        vector = orthoCam.ScreenToWorldPoint(new Vector3((float)InfoManager.GetInstance().GetScreenWidth() * 0.25f, 0f, 0f));
-        vector.y += gameObject2.renderer.bounds.extents.y;
-        gameObject2.transform.position = vector;
-        GameObject gameObject4 = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.STR_TERMS_SHORT), TextManager.TextSkin.F_Blue, TextManager.Align.ALeft, null, 1f);
-        gameObject4.transform.parent = gameObject2.transform;
-        TextManager.GetInstance().Wrapper(gameObject4, gameObject2.transform.renderer.bounds.extents.x * 0.85f, TextManager.Align.ACenter, 1.25f);
-        if (gameObject4.GetComponent<Boundary>().GetTextData().m_Rows == 1)
-        {
-            gameObject4.transform.localPosition = Vector3.zero + Vector3.up * 0.01f;
-            gameObject4.transform.localScale = Vector3.one * 0.18f;
-        }
-        else if (gameObject4.GetComponent<Boundary>().GetTextData().m_Rows > 2)
-        {
-            gameObject4.transform.localPosition = Vector3.zero + Vector3.up * 0.04f;
-            gameObject4.transform.localScale = Vector3.one * 0.16f;
+            privacyLabel.transform.localPosition = Vector3.zero + Vector3.up * 0.04f;
+            privacyLabel.transform.localScale = Vector3.one * 0.16f;
         }
         else
         {
-            gameObject4.transform.localPosition = Vector3.zero + Vector3.up * 0.025f;
-            gameObject4.transform.localScale = Vector3.one * 0.18f;
+            privacyLabel.transform.localPosition = Vector3.zero + Vector3.up * 0.025f;
+            privacyLabel.transform.localScale = Vector3.one * 0.18f;
+        }
+        part = credits.transform.FindChild("term").gameObject;
+        position = orthoCam.ScreenToWorldPoint(new Vector3(InfoManager.GetInstance().GetScreenWidth() * 0.25f, 0f, 0f));
+        position.y += part.renderer.bounds.extents.y;
+        part.transform.position = position;
+        GameObject termsLabel = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.STR_TERMS_SHORT), TextManager.TextSkin.F_Blue, TextManager.Align.ALeft, null, 1f);
+        termsLabel.transform.parent = part.transform;
+        TextManager.GetInstance().Wrapper(termsLabel, part.transform.renderer.bounds.extents.x * 0.85f, TextManager.Align.ACenter, 1.25f);
+        if (termsLabel.GetComponent<Boundary>().GetTextData().m_Rows == 1)
+        {
+            termsLabel.transform.localPosition = Vector3.zero + Vector3.up * 0.01f;
+            termsLabel.transform.localScale = Vector3.one * 0.18f;
+        }
+        else if (termsLabel.GetComponent<Boundary>().GetTextData().m_Rows > 2)
+        {
+            termsLabel.transform.localPosition = Vector3.zero + Vector3.up * 0.04f;
+            termsLabel.transform.localScale = Vector3.one * 0.16f;
+        }
+        else
+        {
+            termsLabel.transform.localPosition = Vector3.zero + Vector3.up * 0.025f;
+            termsLabel.transform.localScale = Vector3.one * 0.18f;
         }
         string str = TextsFile.GetText(StringConst.STR_KEY.STR_CREDITS_01);
         str = str + "||" + TextsFile.GetText(StringConst.STR_KEY.STR_APP_NAME_LE);
         str = str + "|" + TextsFile.GetText(StringConst.STR_KEY.STR_VERSION);
-        str += " 1.0.0";
+        str += " " + InfoManager.APP_VERSION;
         str = str + "||" + TextsFile.GetText(StringConst.STR_KEY.STR_CREDITS_02);
         // The "a" and "b" tokens mark placeholder rows. The loop below finds the child rows whose
         // names end in them, and clickable link texts are then put in their place.
@@ -1113,41 +1098,41 @@ public class PopupManager : MonoBehaviour
         str += "|b||";
         str = str + TextsFile.GetText(StringConst.STR_KEY.UNITY_TEXT_ONE) + "|";
         str += TextsFile.GetText(StringConst.STR_KEY.UNITY_TEXT_TWO);
-        int num = 0;
-        int num2 = 0;
-        float num3 = 1.4f;
-        GameObject gameObject5 = TextManager.GetInstance().GetWord(str, TextManager.TextSkin.F_White, TextManager.Align.ACenter, null, 1f);
-        gameObject5.transform.parent = gameObject.transform;
-        gameObject5.transform.localScale = Vector3.one * num3;
-        gameObject5.transform.position = orthoCam.ScreenToWorldPoint(new Vector3((float)InfoManager.GetInstance().GetScreenWidth() * 0.5f, (float)InfoManager.GetInstance().GetScreenHeight() * 0.8f, 0f));
-        for (int i = 0; i < gameObject5.transform.childCount; i++)
+        int visitUsRow = 0;
+        int customerSupportRow = 0;
+        float textScale = 1.4f;
+        GameObject creditsText = TextManager.GetInstance().GetWord(str, TextManager.TextSkin.F_White, TextManager.Align.ACenter, null, 1f);
+        creditsText.transform.parent = credits.transform;
+        creditsText.transform.localScale = Vector3.one * textScale;
+        creditsText.transform.position = orthoCam.ScreenToWorldPoint(new Vector3(InfoManager.GetInstance().GetScreenWidth() * 0.5f, InfoManager.GetInstance().GetScreenHeight() * 0.8f, 0f));
+        for (int i = 0; i < creditsText.transform.childCount; i++)
         {
             // The last matching child wins. If none matches, the index stays 0 and the first row
             // is replaced.
-            num = ((!gameObject5.transform.GetChild(i).name.EndsWith("a")) ? num : i);
-            num2 = ((!gameObject5.transform.GetChild(i).name.EndsWith("b")) ? num2 : i);
+            visitUsRow = ((!creditsText.transform.GetChild(i).name.EndsWith("a")) ? visitUsRow : i);
+            customerSupportRow = ((!creditsText.transform.GetChild(i).name.EndsWith("b")) ? customerSupportRow : i);
         }
-        GameObject gameObject6 = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.VISIT_US_LINK), TextManager.TextSkin.F_Normal, TextManager.Align.ACenter, null, 1f);
-        gameObject6.transform.parent = gameObject.transform;
-        gameObject6.transform.localScale = Vector3.one * num3;
-        gameObject6.transform.position = gameObject5.transform.GetChild(num).transform.position;
-        gameObject5.transform.GetChild(num).gameObject.active = false;
+        GameObject visitUs = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.VISIT_US_LINK), TextManager.TextSkin.F_Normal, TextManager.Align.ACenter, null, 1f);
+        visitUs.transform.parent = credits.transform;
+        visitUs.transform.localScale = Vector3.one * textScale;
+        visitUs.transform.position = creditsText.transform.GetChild(visitUsRow).transform.position;
+        creditsText.transform.GetChild(visitUsRow).gameObject.active = false;
         // The link texts get fixed-size colliders on the GUI layer. Their names match the collider
         // names handled in TouchHandling.
-        gameObject6.gameObject.AddComponent<BoxCollider>();
-        gameObject6.gameObject.GetComponent<BoxCollider>().size = new Vector3(3.7f, 0.25f, 0.1f);
-        gameObject6.layer = LayerMask.NameToLayer("GUI");
-        gameObject6.name = "CyteraVisitUs";
-        GameObject gameObject7 = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.CUSTOMER_SUPPORT_LINK), TextManager.TextSkin.F_Normal, TextManager.Align.ACenter, null, 1f);
-        gameObject7.transform.parent = gameObject.transform;
-        gameObject7.transform.localScale = Vector3.one * num3;
-        gameObject7.transform.position = gameObject5.transform.GetChild(num2).transform.position;
-        gameObject5.transform.GetChild(num2).gameObject.active = false;
-        gameObject7.gameObject.AddComponent<BoxCollider>();
-        gameObject7.gameObject.GetComponent<BoxCollider>().size = new Vector3(6.2f, 0.25f, 0.1f);
-        gameObject7.layer = LayerMask.NameToLayer("GUI");
-        gameObject7.name = "CustomerSupport";
-        return gameObject;
+        visitUs.gameObject.AddComponent<BoxCollider>();
+        visitUs.gameObject.GetComponent<BoxCollider>().size = new Vector3(3.7f, 0.25f, 0.1f);
+        visitUs.layer = LayerMask.NameToLayer("GUI");
+        visitUs.name = "CyteraVisitUs";
+        GameObject customerSupport = TextManager.GetInstance().GetWord(TextsFile.GetText(StringConst.STR_KEY.CUSTOMER_SUPPORT_LINK), TextManager.TextSkin.F_Normal, TextManager.Align.ACenter, null, 1f);
+        customerSupport.transform.parent = credits.transform;
+        customerSupport.transform.localScale = Vector3.one * textScale;
+        customerSupport.transform.position = creditsText.transform.GetChild(customerSupportRow).transform.position;
+        creditsText.transform.GetChild(customerSupportRow).gameObject.active = false;
+        customerSupport.gameObject.AddComponent<BoxCollider>();
+        customerSupport.gameObject.GetComponent<BoxCollider>().size = new Vector3(6.2f, 0.25f, 0.1f);
+        customerSupport.layer = LayerMask.NameToLayer("GUI");
+        customerSupport.name = "CustomerSupport";
+        return credits;
     }
 
     public void UpdateGuiPos()
@@ -1160,34 +1145,34 @@ public class PopupManager : MonoBehaviour
             case PopupManager.PopupWindow.MENU_OPTIONS:
             case PopupManager.PopupWindow.MORE_LEVELS_SCREEN:
                 {
-                    Transform transform = this.m_PopupWindow.transform.Find("confirm");
-                    if (transform)
+                    Transform confirm = this.m_PopupWindow.transform.Find("confirm");
+                    if (confirm)
                     {
                         // The return button is pinned to the top-left corner by its own half-size.
-                        transform.position = InfoManager.GetInstance().GetOrthoCam().ScreenToWorldPoint(Vector3.up * (float)InfoManager.GetInstance().GetScreenHeight()) + new Vector3(transform.renderer.bounds.extents.x, -transform.renderer.bounds.extents.y, -2f);
+                        confirm.position = InfoManager.GetInstance().GetOrthoCam().ScreenToWorldPoint(Vector3.up * InfoManager.GetInstance().GetScreenHeight()) + new Vector3(confirm.renderer.bounds.extents.x, -confirm.renderer.bounds.extents.y, -2f);
                     }
                     break;
                 }
             case PopupManager.PopupWindow.CREDITS_AND_PRIVACY:
                 {
-                    Transform transform2 = this.m_PopupWindow.transform.FindChild("top").transform.Find("confirm");
-                    if (transform2)
+                    Transform confirm = this.m_PopupWindow.transform.FindChild("top").transform.Find("confirm");
+                    if (confirm)
                     {
-                        transform2.position = InfoManager.GetInstance().GetOrthoCam().ScreenToWorldPoint(Vector3.up * (float)InfoManager.GetInstance().GetScreenHeight()) + new Vector3(transform2.renderer.bounds.extents.x, -transform2.renderer.bounds.extents.y, -1f);
+                        confirm.position = InfoManager.GetInstance().GetOrthoCam().ScreenToWorldPoint(Vector3.up * InfoManager.GetInstance().GetScreenHeight()) + new Vector3(confirm.renderer.bounds.extents.x, -confirm.renderer.bounds.extents.y, -1f);
                     }
-                    Transform transform3 = this.m_PopupWindow.transform.Find("privacy");
-                    if (transform3)
+                    Transform privacy = this.m_PopupWindow.transform.Find("privacy");
+                    if (privacy)
                     {
-                        Vector3 vector = InfoManager.GetInstance().GetOrthoCam().ScreenToWorldPoint(new Vector3((float)InfoManager.GetInstance().GetScreenWidth() * 0.75f, 0f, 0f));
-                        vector.y += transform3.renderer.bounds.extents.y;
-                        transform3.position = vector;
+                        Vector3 position = InfoManager.GetInstance().GetOrthoCam().ScreenToWorldPoint(new Vector3(InfoManager.GetInstance().GetScreenWidth() * 0.75f, 0f, 0f));
+                        position.y += privacy.renderer.bounds.extents.y;
+                        privacy.position = position;
                     }
-                    Transform transform4 = this.m_PopupWindow.transform.Find("term");
-                    if (transform4)
+                    Transform term = this.m_PopupWindow.transform.Find("term");
+                    if (term)
                     {
-                        Vector3 vector2 = InfoManager.GetInstance().GetOrthoCam().ScreenToWorldPoint(new Vector3((float)InfoManager.GetInstance().GetScreenWidth() * 0.25f, 0f, 0f));
-                        vector2.y += transform4.renderer.bounds.extents.y;
-                        transform4.position = vector2;
+                        Vector3 position = InfoManager.GetInstance().GetOrthoCam().ScreenToWorldPoint(new Vector3(InfoManager.GetInstance().GetScreenWidth() * 0.25f, 0f, 0f));
+                        position.y += term.renderer.bounds.extents.y;
+                        term.position = position;
                     }
                     break;
                 }
