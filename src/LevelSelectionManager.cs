@@ -43,9 +43,9 @@ public class LevelSelectionManager : MonoBehaviour
         if (m_Singleton == null)
         {
             // Created lazily from a prefab when no instance exists.
-            GameObject trash = (GameObject)(Instantiate(Resources.Load("Prefabs/Game_Logic/_LevelSelection_Lite", typeof(GameObject))));
-            trash.name = "#LevelSelection";
-            m_Singleton = trash.GetComponent<LevelSelectionManager>();
+            GameObject levelSelection = (GameObject)Instantiate(Resources.Load("Prefabs/Game_Logic/_LevelSelection_Lite", typeof(GameObject)));
+            levelSelection.name = "#LevelSelection";
+            m_Singleton = levelSelection.GetComponent<LevelSelectionManager>();
 
         }
         return m_Singleton;
@@ -404,7 +404,7 @@ public class LevelSelectionManager : MonoBehaviour
             m_GUIMenu = new GameObject("#Gui_menu");
             m_GUIMenu.transform.position = m_GUICamera.transform.position + Vector3.forward;
 
-            _GUI = (GameObject)Object.Instantiate(((GameObject)Resources.Load("Prefabs/Game_Logic/GUI/_GUI_MENU/gui_menuOptions", typeof(GameObject))));
+            _GUI = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Game_Logic/GUI/_GUI_MENU/gui_menuOptions", typeof(GameObject)));
             _GUI.name = "menuOptions";
             _GUI.transform.parent = m_GUIMenu.transform;
 
@@ -413,24 +413,21 @@ public class LevelSelectionManager : MonoBehaviour
             epBack.gameObject.active = false;
 
 
-            _GUI = (GameObject)Object.Instantiate(((GameObject)Resources.Load("Prefabs/Game_Logic/GUI/_GUI_MENU/gui_panel_top", typeof(GameObject))));
+            _GUI = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Game_Logic/GUI/_GUI_MENU/gui_panel_top", typeof(GameObject)));
             _GUI.name = "gui_panel_top";
             _GUI.transform.parent = m_GUIMenu.transform;
 
-            _GUI = (GameObject)Object.Instantiate(((GameObject)Resources.Load("Prefabs/Game_Logic/GUI/_GUI_MENU/gui_buyFullButton", typeof(GameObject))));
+            _GUI = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Game_Logic/GUI/_GUI_MENU/gui_buyFullButton", typeof(GameObject)));
             _GUI.name = "gui_BuyFullButton";
             _GUI.transform.parent = m_GUIMenu.transform;
             _GUI.animation["Take 001"].speed = 1;
             _GUI.animation["Take 001"].wrapMode = WrapMode.Loop;
 
-            _GUI = (GameObject)Object.Instantiate(((GameObject)Resources.Load("Prefabs/Game_Logic/GUI/_GUI_MENU/gui_panel_bottom", typeof(GameObject))));
+            _GUI = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Game_Logic/GUI/_GUI_MENU/gui_panel_bottom", typeof(GameObject)));
             _GUI.name = "gui_panel_bottom";
             _GUI.transform.parent = m_GUIMenu.transform;
 
             m_GUIMenu.transform.parent = gameObject.transform;
-
-            Vector3 size = m_URCorner - m_LLCorner;
-            size.y = 0;
 
             // INIT UI and FXs
             TextManager.GetInstance().Init();
@@ -647,18 +644,17 @@ public class LevelSelectionManager : MonoBehaviour
         // setting more cytera button
         if (castle.Find("7_moreCytera").transform.GetChild(0).transform.FindChild("button_more_cytera"))
         {
-            GameObject temp = castle.Find("7_moreCytera").transform.GetChild(0).transform.FindChild("button_more_cytera").gameObject;
-            GameObject.Destroy(temp);
+            GameObject.Destroy(castle.Find("7_moreCytera").transform.GetChild(0).transform.FindChild("button_more_cytera").gameObject);
         }
-        GameObject ouiCyteraMenuButtonText = TextManager.GetInstance().
+        GameObject moreCyteraButtonText = TextManager.GetInstance().
             GetWord(TextsFile.GetText(StringConst.STR_KEY.MORE_CYTERA),
             TextManager.TextSkin.F_Normal, TextManager.Align.ACenter);
 
-        ouiCyteraMenuButtonText.name = "button_more_cytera";
-        ouiCyteraMenuButtonText.transform.parent = castle.Find("7_moreCytera").transform.GetChild(0).transform;
+        moreCyteraButtonText.name = "button_more_cytera";
+        moreCyteraButtonText.transform.parent = castle.Find("7_moreCytera").transform.GetChild(0).transform;
 
-        ouiCyteraMenuButtonText.transform.localScale = Vector3.one * 0.17f;
-        ouiCyteraMenuButtonText.transform.localPosition = new Vector3(-0.073f, 0.004f, 0.01f);
+        moreCyteraButtonText.transform.localScale = Vector3.one * 0.17f;
+        moreCyteraButtonText.transform.localPosition = new Vector3(-0.073f, 0.004f, 0.01f);
 
         if (_FromOptions)
         {
@@ -675,32 +671,31 @@ public class LevelSelectionManager : MonoBehaviour
         {
             if (buyFullButton.FindChild("bftext"))
             {
-                GameObject temp = buyFullButton.FindChild("bftext").gameObject;
-                Destroy(temp);
+                Destroy(buyFullButton.FindChild("bftext").gameObject);
             }
-            GameObject ouiCyteraMenuButtonText = TextManager.GetInstance().
+            GameObject buyFullButtonText = TextManager.GetInstance().
                 GetWord(TextsFile.GetText(StringConst.STR_KEY.GET_FULL_VERSION),
                 TextManager.TextSkin.F_Blue, TextManager.Align.ACenter);
-            ouiCyteraMenuButtonText.name = "bftext";
-            ouiCyteraMenuButtonText.transform.parent = buyFullButton;
-            TextManager.GetInstance().Wrapper(ouiCyteraMenuButtonText, 1.3f,
+            buyFullButtonText.name = "bftext";
+            buyFullButtonText.transform.parent = buyFullButton;
+            TextManager.GetInstance().Wrapper(buyFullButtonText, 1.3f,
                 TextManager.Align.ACenter, 1.05f);
 
             // Text that wraps to more than two rows is shrunk and moved up to fit the button.
-            if (ouiCyteraMenuButtonText.GetComponent<Boundary>().GetTextData().m_Rows > 2)
+            if (buyFullButtonText.GetComponent<Boundary>().GetTextData().m_Rows > 2)
             {
-                ouiCyteraMenuButtonText.transform.localPosition = new Vector3(-0.108f, 0.032f, 0.05f);
-                ouiCyteraMenuButtonText.transform.localScale = Vector3.one * 0.15f;
+                buyFullButtonText.transform.localPosition = new Vector3(-0.108f, 0.032f, 0.05f);
+                buyFullButtonText.transform.localScale = Vector3.one * 0.15f;
             }
             else if (TextsFile.GetCurrentLang() == TextsFile.lang.DE)
             {
-                ouiCyteraMenuButtonText.transform.localPosition = new Vector3(-0.1f, 0.016f, 0.05f);
-                ouiCyteraMenuButtonText.transform.localScale = Vector3.one * 0.15f;
+                buyFullButtonText.transform.localPosition = new Vector3(-0.1f, 0.016f, 0.05f);
+                buyFullButtonText.transform.localScale = Vector3.one * 0.15f;
             }
             else
             {
-                ouiCyteraMenuButtonText.transform.localPosition = new Vector3(-0.1f, 0.0245f, 0.05f);
-                ouiCyteraMenuButtonText.transform.localScale = Vector3.one * 0.2f;
+                buyFullButtonText.transform.localPosition = new Vector3(-0.1f, 0.0245f, 0.05f);
+                buyFullButtonText.transform.localScale = Vector3.one * 0.2f;
             }
         }
     }
@@ -739,17 +734,16 @@ public class LevelSelectionManager : MonoBehaviour
                 InfoManager.GetInstance().SetVisibility(episodesParent.GetChild(i + 1).transform.FindChild("StarBar"), false);
 
                 if (episodesParent.GetChild(i + 1).transform.FindChild("txt")) {
-                    GameObject temp = episodesParent.GetChild(i + 1).transform.FindChild("txt").gameObject;
-                    Destroy(temp);
+                    Destroy(episodesParent.GetChild(i + 1).transform.FindChild("txt").gameObject);
                 }
-                GameObject ouiCyteraMenuButtonText = TextManager.GetInstance().
+                GameObject episodeText = TextManager.GetInstance().
                     GetWord(TextsFile.GetText(StringConst.STR_KEY.MORE_LEVELS),
                     TextManager.TextSkin.F_Yellow, TextManager.Align.ACenter);
-                ouiCyteraMenuButtonText.transform.parent = episodesParent.GetChild(i + 1).transform;
-                ouiCyteraMenuButtonText.name = "txt";
+                episodeText.transform.parent = episodesParent.GetChild(i + 1).transform;
+                episodeText.name = "txt";
 
-                ouiCyteraMenuButtonText.transform.localScale = Vector3.one * 0.2f;
-                ouiCyteraMenuButtonText.transform.localPosition = new Vector3(-0.0078f, -0.17f, 0.03f);
+                episodeText.transform.localScale = Vector3.one * 0.2f;
+                episodeText.transform.localPosition = new Vector3(-0.0078f, -0.17f, 0.03f);
             }
             else
             {
@@ -762,17 +756,16 @@ public class LevelSelectionManager : MonoBehaviour
 
                     if (episodesParent.GetChild(i + 1).transform.FindChild("txt"))
                     {
-                        GameObject temp = episodesParent.GetChild(i + 1).transform.FindChild("txt").gameObject;
-                        Destroy(temp);
+                        Destroy(episodesParent.GetChild(i + 1).transform.FindChild("txt").gameObject);
                     }
-                    GameObject ouiCyteraMenuButtonText = TextManager.GetInstance().
+                    GameObject episodeText = TextManager.GetInstance().
                         GetWord(TextsFile.GetText(StringConst.STR_KEY.TRY_ME),
                         TextManager.TextSkin.F_Yellow, TextManager.Align.ACenter);
-                    ouiCyteraMenuButtonText.transform.parent = episodesParent.GetChild(i + 1).transform;
-                    ouiCyteraMenuButtonText.name = "txt";
+                    episodeText.transform.parent = episodesParent.GetChild(i + 1).transform;
+                    episodeText.name = "txt";
 
-                    ouiCyteraMenuButtonText.transform.localScale = Vector3.one * 0.2f;
-                    ouiCyteraMenuButtonText.transform.localPosition = new Vector3(0f, -0.17f, 0.03f);
+                    episodeText.transform.localScale = Vector3.one * 0.2f;
+                    episodeText.transform.localPosition = new Vector3(0f, -0.17f, 0.03f);
 
                 }
                 else
@@ -782,8 +775,7 @@ public class LevelSelectionManager : MonoBehaviour
                     InfoManager.GetInstance().SetVisibility(episodesParent.GetChild(i + 1).transform.FindChild("StarBar"), true);
                     if (episodesParent.GetChild(i + 1).transform.FindChild("txt"))
                     {
-                        GameObject temp = episodesParent.GetChild(i + 1).transform.FindChild("txt").gameObject;
-                        Destroy(temp);
+                        Destroy(episodesParent.GetChild(i + 1).transform.FindChild("txt").gameObject);
                     }
 
                     string text = TextsFile.GetText(StringConst.STR_KEY.UNLOCK_NOW);
@@ -795,15 +787,15 @@ public class LevelSelectionManager : MonoBehaviour
                         text = TextsFile.GetText(StringConst.STR_KEY.WORK_IN_PROGRESS);
                     }
 
-                    GameObject ouiCyteraMenuButtonText = TextManager.GetInstance().
+                    GameObject episodeText = TextManager.GetInstance().
                         GetWord(text,
                         TextManager.TextSkin.F_Yellow, TextManager.Align.ACenter);
-                    ouiCyteraMenuButtonText.transform.parent = episodesParent.GetChild(i + 1).transform;
-                    ouiCyteraMenuButtonText.name = "txt";
+                    episodeText.transform.parent = episodesParent.GetChild(i + 1).transform;
+                    episodeText.name = "txt";
 
-                    ouiCyteraMenuButtonText.transform.localScale = Vector3.one * 0.2f;
-                    ouiCyteraMenuButtonText.transform.localPosition = Vector3.down * 0.12f + Vector3.forward * 0.01f;
-                    TextManager.GetInstance().Wrapper(ouiCyteraMenuButtonText, episodesParent.GetChild(i + 1).transform.FindChild("Picture").transform.renderer.bounds.extents.x * 0.75f, TextManager.Align.ACenter, 0.7f);
+                    episodeText.transform.localScale = Vector3.one * 0.2f;
+                    episodeText.transform.localPosition = Vector3.down * 0.12f + Vector3.forward * 0.01f;
+                    TextManager.GetInstance().Wrapper(episodeText, episodesParent.GetChild(i + 1).transform.FindChild("Picture").transform.renderer.bounds.extents.x * 0.75f, TextManager.Align.ACenter, 0.7f);
                 }
             }
         }
@@ -853,14 +845,14 @@ public class LevelSelectionManager : MonoBehaviour
         Transform episodesParent = this.transform.Find("GUI_EpisodesSelect").transform;
         Vector3 tmpPosition;
 
-        Transform casl2 = episodesParent.GetChild(0);
-        for (int i = 0; i < casl2.childCount; i++)
+        Transform titleCastle = episodesParent.GetChild(0);
+        for (int i = 0; i < titleCastle.childCount; i++)
         {
             tmpPosition = Vector3.zero;
             // Parallax: each layer of the title castle moves by the strip x scaled by its own
             // local z. Deeper layers therefore shift more.
-            tmpPosition.x = m_RealEpisodesPosition.x * (0.1f * casl2.GetChild(i).localPosition.z);
-            casl2.GetChild(i).GetChild(0).localPosition = tmpPosition;
+            tmpPosition.x = m_RealEpisodesPosition.x * (0.1f * titleCastle.GetChild(i).localPosition.z);
+            titleCastle.GetChild(i).GetChild(0).localPosition = tmpPosition;
         }
         m_GUICamera.transform.position = m_RealEpisodesPosition;
         m_GUIMenu.transform.position = m_GUICamera.transform.position + Vector3.forward;
@@ -1147,7 +1139,7 @@ public class LevelSelectionManager : MonoBehaviour
 
         // The easing speed is held between 0.2 and 0.3. Max is applied before Min, so the result
         // is always in [0.2, 0.3].
-        m_EpisodesMagnetAttenuationSpeed = Mathf.Min(0.3f, Mathf.Max((m_RealEpisodesPosition - temp).magnitude, (float)0.2));
+        m_EpisodesMagnetAttenuationSpeed = Mathf.Min(0.3f, Mathf.Max((m_RealEpisodesPosition - temp).magnitude, 0.2f));
         m_ActualEpisodesPosition = temp;
 
         Transform episodes = transform.Find("GUI_EpisodesSelect");
@@ -1663,12 +1655,12 @@ public class LevelSelectionManager : MonoBehaviour
         }
         if (episodePicture > 0)
         {
-            GameObject starsParent = ((Transform)transform.FindChild("GUI_EpisodesSelect").FindChild("gui_menucastle_" + episodePicture).FindChild("StarBar")).gameObject;
+            GameObject starsParent = transform.FindChild("GUI_EpisodesSelect").FindChild("gui_menucastle_" + episodePicture).FindChild("StarBar").gameObject;
             SetEpisodeStarsCount(starsParent, episodePicture, stars, max, new Vector3(-0.145f, 0.185f, 0.005f));
         }
         else if (episodePicture < 0)
         {
-            GameObject starsParent = ((Transform)transform.FindChild("GUI_EpisodesSelect").FindChild("gui_menucastle_" + -episodePicture).FindChild("StarBar")).gameObject;
+            GameObject starsParent = transform.FindChild("GUI_EpisodesSelect").FindChild("gui_menucastle_" + -episodePicture).FindChild("StarBar").gameObject;
             SetEpisodeStarsCount(starsParent, -episodePicture, stars, max, new Vector3(-0.14f, 0.185f, 0.005f));
         }
     }
