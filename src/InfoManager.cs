@@ -416,9 +416,9 @@ public class InfoManager : MonoBehaviour
     {
         if (m_HashList == null) Init();
 
-       // Caption text keys are laid out consecutively from 326, one per level index, in the same
-       // order as LoadScoreTable.
-       return TextsFile.GetText((STR_KEY)( 326 + index));
+       // Caption text keys are laid out consecutively from LEVELN_FREE_NAME_0, one per level index,
+       // in the same order as LoadScoreTable.
+       return TextsFile.GetText(STR_KEY.LEVELN_FREE_NAME_0 + index);
     }
 
     public int GetLevelIndex(string name)
@@ -953,7 +953,7 @@ public class InfoManager : MonoBehaviour
     {
         switch(stars)
         {
-		    case 1: ScoreT score = m_ScoreList[GetLevelName(id)]; return score.m_Balls.Count;
+		    case 1: return m_ScoreList[GetLevelName(id)].m_Balls.Count;
             case 3: return m_ScoreList[GetLevelName(id)].m_3StarsBalls;
         }
         return 0;
@@ -965,8 +965,7 @@ public class InfoManager : MonoBehaviour
         switch (stars)
         {
             case 1:
-				ScoreT score = m_ScoreList[levelName];
-				return score.m_Balls.Count;
+				return m_ScoreList[levelName].m_Balls.Count;
             case 3:
 				
 				return m_ScoreList[levelName].m_3StarsBalls;
@@ -1114,7 +1113,7 @@ public class InfoManager : MonoBehaviour
                 flags |= (score.m_TopStarScore & 7) << 1;
                 // The high score is shifted left by 4, so scores at or above 2^27 overflow the int
                 // and lose their top bits.
-                flags |= ((int)score.m_HighScoore) << 4;
+                flags |= score.m_HighScoore << 4;
 
                 score.m_SavedValue = flags;
 
