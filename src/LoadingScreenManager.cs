@@ -3,11 +3,11 @@ using UnityEngine;
 public class LoadingScreenManager : MonoBehaviour
 {
 	public const string SceneMainMenu = "LevelSelection Lite";
-	#region Distance Handling	
+	#region Loading Progress	
 	public enum LoadingProgress {LP_Init, LP_FadeIn, LP_FadeFinished, LP_AnimationInStarted, LP_LoadingStarted, LP_LoadingFinished, LP_AnimaitonOutStarted, LP_FadeOut, LP_Finished};
 	public int		m_LevelNumber	{get; private set;}
 	public LoadingProgress	m_LoadingProgress {get; private set; }
-	#endregion Distance Handling
+	#endregion Loading Progress
 	
 	static private LoadingScreenManager	m_Singleton = null;
 	private AsyncOperation				m_LoadingOperation = null;
@@ -333,7 +333,7 @@ public class LoadingScreenManager : MonoBehaviour
 		
 			// The outgoing level's index is stored here because Application.loadedLevelName still
 			// names the old scene until LoadLevelAsync completes.
-			InfoManager.GetInstance().SetPreviousLevelIndex((int)InfoManager.GetInstance ().GetLevelIndex(Application.loadedLevelName));
+			InfoManager.GetInstance().SetPreviousLevelIndex(InfoManager.GetInstance ().GetLevelIndex(Application.loadedLevelName));
 			
 			m_LoadingOperation = Application.LoadLevelAsync(m_LevelName);
 			
@@ -390,7 +390,7 @@ public class LoadingScreenManager : MonoBehaviour
 		// index, not from the requested number, so restarts also show it.
 		if (num == 0) return;
 
-		num = (int)InfoManager.GetInstance().GetLevelIndex(name);
+		num = InfoManager.GetInstance().GetLevelIndex(name);
 		name = InfoManager.GetInstance().GetLevelCaption (num);
 		GameObject current = TextManager.GetInstance().GetWord(string.Empty + (num + 1) + ". " + name.ToUpper(), TextManager.TextSkin.F_Blue, 
 			TextManager.Align.ACenter, null, 1.0f);
