@@ -139,7 +139,7 @@ public class CameraManager : MonoBehaviour {
 
 		m_DimmWorldState = state;
 		// Alpha starts from the material's current tint; DimmWorldUpdate then fades it from here.
-		m_DimmWorldValue = (Vector4) m_DimmWorldTransform.GetChild(0).renderer.material.GetColor("_TintColor");
+		m_DimmWorldValue = m_DimmWorldTransform.GetChild(0).renderer.material.GetColor("_TintColor");
 		
 		if (state){
 			InfoManager.GetInstance().SetVisibility(m_DimmWorldTransform, true);
@@ -410,9 +410,7 @@ public class CameraManager : MonoBehaviour {
         // Update the manual camera
 		if (m_ManualCamera != null || m_AnimationMappedPosition != null)
 		{
-			if (UpdateManualCamera())
-            {
-			}
+			UpdateManualCamera();
 		}
 
 		// Freeze stops offset easing and automatic placement, but the dim overlay and manual
@@ -444,8 +442,7 @@ public class CameraManager : MonoBehaviour {
     public void SetAutomaticCamera(Camera target = null)
     {
         // Get the slingshot rotation
-        Quaternion slingRotation = Quaternion.identity;
-        slingRotation = SlingManager.GetInstance().GetSlingRotation();
+        Quaternion slingRotation = SlingManager.GetInstance().GetSlingRotation();
         // It's Z that's wonky and casues a spin issue
         Vector3 slingEuler = slingRotation.eulerAngles;
         // Z roll is dropped so the camera does not spin with the sling.
