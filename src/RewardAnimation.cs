@@ -306,7 +306,7 @@ public class RewardAnimation : MonoBehaviour {
                 return null;
             }
 
-            GameObject hint = (GameObject) Instantiate((GameObject)Resources.Load("Prefabs/Game_Logic/GUI/_GUI_REWARD/alien_bubble", typeof(GameObject)));
+            GameObject hint = (GameObject) Instantiate(Resources.Load("Prefabs/Game_Logic/GUI/_GUI_REWARD/alien_bubble", typeof(GameObject)));
 
             Vector3 pos = rightTopCorner;
             pos.x += 7.3f;
@@ -349,7 +349,7 @@ public class RewardAnimation : MonoBehaviour {
         }
         else
         {
-            GameObject hint = (GameObject) Instantiate((GameObject)Resources.Load("Prefabs/Game_Logic/GUI/_GUI_REWARD/alien_hint", typeof(GameObject)));
+            GameObject hint = (GameObject) Instantiate(Resources.Load("Prefabs/Game_Logic/GUI/_GUI_REWARD/alien_hint", typeof(GameObject)));
 
             Vector3 pos = rightTopCorner;
             pos.x += 6.2f;
@@ -622,7 +622,7 @@ public class RewardAnimation : MonoBehaviour {
     /// </summary>
     private void ShowAchievement(Achievments.bigEvent _event)
     {
-        GameObject roadShowContainerGroup = (GameObject) Instantiate((GameObject)Resources.Load("Prefabs/Game_Logic/GUI/_GUI_REWARD/gui_achievementresult", typeof(GameObject)));
+        GameObject roadShowContainerGroup = (GameObject) Instantiate(Resources.Load("Prefabs/Game_Logic/GUI/_GUI_REWARD/gui_achievementresult", typeof(GameObject)));
         roadShowContainerGroup.animation["gui_captionsshow"].speed = 0.8f;
 
         Vector3 pos = InfoManager.GetInstance().GetOrthoCam().ScreenToWorldPoint(new Vector3(InfoManager.GetInstance().GetScreenWidth(), InfoManager.GetInstance().GetScreenHeight() * 0.615f, 0.0f));

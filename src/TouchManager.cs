@@ -647,7 +647,7 @@ public class TouchManager : MonoBehaviour
         if (m_Environment == Environment.INGAME && m_IngameTouch != null)
             m_IngameTouch.Update();
 
-        bool m_SomeTouchThatMoved = false;
+        bool someTouchMoved = false;
         // If the touch list empties without an Ended phase arriving (for example a cancelled
         // touch), the tracked gesture is closed here. Without this, m_TouchIndex would stay set
         // and every later Began would be rejected by the filter below.
@@ -676,7 +676,7 @@ public class TouchManager : MonoBehaviour
                 case TouchPhase.Stationary:
                 case TouchPhase.Moved:
                     TouchMoved(currentTouch.fingerId, currentTouch.position);
-                    m_SomeTouchThatMoved = true;
+                    someTouchMoved = true;
                     break;
                 case TouchPhase.Ended:
                     TouchEnded(currentTouch.fingerId, currentTouch.position);
@@ -690,7 +690,7 @@ public class TouchManager : MonoBehaviour
         // A Moved or Stationary phase can arrive after TouchEnded already ran, for instance when a
         // popup cleared m_TouchActive. In that case the gesture is closed again so the tracked
         // index is reset.
-        if (m_SomeTouchThatMoved && !m_TouchActive)
+        if (someTouchMoved && !m_TouchActive)
         {
             TouchEnded(m_TouchIndex, Vector3.zero);
         }
