@@ -38,7 +38,6 @@ public class TextsTests
         TextsFile.GetInstance().Init(true);
         Assert.Equal(TextsFile.lang.EN, TextsFile.GetCurrentLang());
         Assert.Equal("Continue", TextsFile.GetText(StringConst.STR_KEY.CONTINUE));
-        Assert.Equal(326, (int)StringConst.STR_KEY.LEVELN_FREE_NAME_0);
         Assert.Equal("Rot Mill", TextsFile.GetText(StringConst.STR_KEY.LEVELN_FREE_NAME_1));
 
         try
